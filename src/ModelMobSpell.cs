@@ -1,0 +1,17 @@
+/// <summary>
+/// Link row between a mob and a spell.
+/// </summary>
+[System.Serializable]
+public class ModelMobSpell
+{
+
+    public int idmob;
+    public int idspell;
+    public int numspell;
+
+    public ModelMobSpell()
+    {
+
+    }
+   
+}

@@ -1,0 +1,310 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+using System.IO;
+using UnityEngine.Events;
+using System;
+
+/// <summary>
+/// Loads the modular equipment prefabs from asset bundles, indexes them by sexe and part, and
+/// mirrors the appearance catalogue fetched from the web service.
+/// </summary>
+public class PolytopeAssetLoader : MonoBehaviour
+{
+    [SerializeField] public string[] bundleNames;
+    private Dictionary<PolytopeAppearance.Sexe, Dictionary<PolytopeAppearance.Part, List<string>>> modularAssetsMap;
+    private Dictionary<string, GameObject> prefabsCache;
+    private AssetBundle modularArmorBundle;
+
+    private static PolytopeAssetLoader instance;
+
+    [SerializeField] public UnityEvent onAssetLoaderReady;
+
+    private Dictionary<int, APIStuffAppearanceLoadModel> idToAppearanceMap = new Dictionary<int, APIStuffAppearanceLoadModel>();
+    private Dictionary<string, APIStuffAppearanceLoadModel> nameToAppearanceMap = new Dictionary<string, APIStuffAppearanceLoadModel>();
+
+    private bool isFirstUpdate = true;
+
+    // === Singleton instance access ===
+    public static PolytopeAssetLoader GetInstance()
+    {
+        return instance;
+    }
+
+    // === Unity Lifecycle ===
+    void Start()
+    {
+        // The instance is only set in Start, so GetInstance returns null for any caller that runs
+        // before this Start.
+        instance = this;
+
+        prefabsCache = new Dictionary<string, GameObject>();
+        modularAssetsMap = new Dictionary<PolytopeAppearance.Sexe, Dictionary<PolytopeAppearance.Part, List<string>>>();
+
+        int maxAssetNameLength = 0;
+
+        foreach (string bundleName in bundleNames)
+        {
+            // Bundles are read from a relative Windows path, so the lookup depends on the process
+            // working directory.
+            var bundlePath = System.IO.Path.Combine(@".\Assets\AssetBundles\Windows\", bundleName);
+            var bundle = AssetBundle.LoadFromFile(bundlePath);
+            if (bundle == null)
+            {
+                Debug.Log("Failed to load AssetBundle!");
+                continue;
+            }
+
+            // Only the last bundle that loads is kept, and loadAssetCoroutine reads prefabs from
+            // that one alone.
+            modularArmorBundle = bundle;
+
+            // Parcourt tous les assets du bundle pour les classer
+            foreach (string asset in bundle.GetAllAssetNames())
+            {
+                if (asset.Length > maxAssetNameLength) maxAssetNameLength = asset.Length;
+
+                // Détecte le type d'asset selon son nom (casque, plastron, etc.)
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.HEAD);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.HAIR);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.HELMET);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.BODY);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.GAUNTLETS);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.BEARD);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.LEGS);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.BOOTS);
+                checkIfAssetMatch(asset, PolytopeAppearance.Part.CAPE);
+            }
+        }
+        Debug.Log("Asset name max length" + maxAssetNameLength.ToString());
+        loadFromAPI();
+    }
+
+    // === Détection du sexe et du type à partir du nom ===
+    private void checkIfAssetMatch(string asset, PolytopeAppearance.Part type)
+    {
+        // An asset whose name contains "female" goes to FEMALE; every other match goes to MALE.
+        if (asset.Contains(type.ToString().ToLower()))
+        {
+            if (asset.Contains("female"))
+                addAssetToCache(asset, PolytopeAppearance.Sexe.FEMALE, type);
+            else
+                addAssetToCache(asset, PolytopeAppearance.Sexe.MALE, type);
+        }
+    }
+
+    // === Ajoute un asset au dictionnaire par sexe/type ===
+    private void addAssetToCache(string asset, PolytopeAppearance.Sexe sexe, PolytopeAppearance.Part type)
+    {
+        if (!modularAssetsMap.ContainsKey(sexe))
+            modularAssetsMap.Add(sexe, new Dictionary<PolytopeAppearance.Part, List<string>>());
+
+        if (!modularAssetsMap[sexe].ContainsKey(type))
+            modularAssetsMap[sexe].Add(type, new List<string>());
+
+        modularAssetsMap[sexe][type].Add(asset);
+    }
+
+    // === Retourne la liste des assets pour un sexe et un type donné ===
+    public List<string> getAssetListFor(PolytopeAppearance.Sexe sexe, PolytopeAppearance.Part part)
+    {
+        // Throws KeyNotFoundException when no asset for that sexe or part was found in the
+        // bundles.
+        return modularAssetsMap[sexe][part];
+    }
+
+    // === Charge un asset en mémoire, soit directement, soit via cache asynchrone ===
+    public void loadAssetAsync(string asset, Action<GameObject> callback = null)
+    {
+        // A null or empty name still goes through the coroutine, which then calls back with null.
+        if (asset == null || asset.Length == 0 || !prefabsCache.ContainsKey(asset))
+        {
+            StartCoroutine(loadAssetCoroutine(asset, callback)); // Chargement asynchrone
+        }
+        else
+        {
+            callback?.Invoke(prefabsCache[asset]); // Déjà en cache
+        }
+    }
+
+    private IEnumerator loadAssetCoroutine(string asset, Action<GameObject> callback)
+    {
+        AssetBundleRequest request = null;
+        if (asset != null && asset.Length > 0)
+            request = modularArmorBundle.LoadAssetAsync<GameObject>(asset);
+
+        while (request != null && !request.isDone)
+            yield return null;
+
+        // Enregistre le résultat dans le cache et appelle le callback
+        if (request != null && request.asset != null)
+        {
+            // Two loads of the same asset can run at once, so the second one finds the entry
+            // already added and reuses it.
+            if (!prefabsCache.ContainsKey(asset))
+                prefabsCache.Add(asset, request.asset as GameObject);
+
+            callback?.Invoke(prefabsCache[asset]);
+        }
+        else
+        {
+            callback?.Invoke(null); // Asset invalide ou vide
+        }
+    }
+
+    // === Envoie les apparences vers l'API ===
+    public void SendStuffToAPI()
+    {
+        List<APIStuffAppearanceModel> toSend = new List<APIStuffAppearanceModel>();
+
+        // Throws if no MALE asset was indexed, and the FEMALE lookup below throws if no FEMALE
+        // asset was.
+        foreach (var partType in modularAssetsMap[PolytopeAppearance.Sexe.MALE].Keys)
+        {
+            if (partType == PolytopeAppearance.Part.ARMES || partType == PolytopeAppearance.Part.HEAD || partType == PolytopeAppearance.Part.BEARD)
+                continue;
+
+            foreach (var maleAsset in modularAssetsMap[PolytopeAppearance.Sexe.MALE][partType])
+            {
+                int lastIndex = maleAsset.LastIndexOf("/");
+                // Drops the folder and then 8 more characters of the file name; the female name
+                // drops 10. For "male_xx_body" and "female_xx_body", both give "body", so the pair
+                // matches on the same suffix.
+                string mapName = maleAsset.Substring(lastIndex + 1).Substring(8);
+                string femaleAsset = null;
+
+                if (modularAssetsMap[PolytopeAppearance.Sexe.FEMALE].ContainsKey(partType))
+                {
+                    foreach (var fa in modularAssetsMap[PolytopeAppearance.Sexe.FEMALE][partType])
+                    {
+                        int lastIndexOfF = fa.LastIndexOf("/");
+                        string mapNameOfF = fa.Substring(lastIndexOfF + 1).Substring(10);
+                        if (mapName.Equals(mapNameOfF))
+                        {
+                            femaleAsset = fa;
+                            break;
+                        }
+                    }
+                }
+
+                toSend.Add(new APIStuffAppearanceModel(
+                    getEnumIndex(partType),
+                    maleAsset,
+                    femaleAsset
+                ));
+            }
+        }
+
+        // Ajoute aussi les assets spécifiques
+        ManageIndividualPart(PolytopeAppearance.Sexe.MALE, PolytopeAppearance.Part.BEARD, ref toSend);
+        ManageIndividualPart(PolytopeAppearance.Sexe.MALE, PolytopeAppearance.Part.HAIR, ref toSend);
+        ManageIndividualPart(PolytopeAppearance.Sexe.FEMALE, PolytopeAppearance.Part.HAIR, ref toSend);
+        ManageIndividualPart(PolytopeAppearance.Sexe.MALE, PolytopeAppearance.Part.HEAD, ref toSend);
+        ManageIndividualPart(PolytopeAppearance.Sexe.FEMALE, PolytopeAppearance.Part.HEAD, ref toSend);
+
+        // Envoi de chaque appearance à l'API
+        toSend.ForEach(stuff =>
+        {
+            var json = JsonUtility.ToJson(stuff);
+            // One POST is sent per appearance. Failures are only logged and are not retried.
+            StartCoroutine(API.PostHttp(API.BASE_URL + "/assets/appearances", json, (www) =>
+            {
+                if (www.result != UnityWebRequest.Result.Success)
+                {
+                    Debug.Log("Failed : " + json);
+                    Debug.Log("An error occured while posting the stuff " + stuff.type + ";" + stuff.assetmale + ";" + stuff.assetfemale + ". " + www.error);
+                }
+            }));
+        });
+    }
+
+    // === Récupère un appearance par son id ===
+    public APIStuffAppearanceLoadModel getAppearanceFromId(int id)
+    {
+        if (idToAppearanceMap.ContainsKey(id))
+            return idToAppearanceMap[id];
+        return null;
+    }
+
+    // === Récupère un appearance par son nom (male ou female) ===
+    public APIStuffAppearanceLoadModel getAppearanceFromName(string name)
+    {
+        // Keys are stored in lowercase, so lookups ignore case. Throws on a null name.
+        name = name.ToLower();
+        if (nameToAppearanceMap.ContainsKey(name))
+            return nameToAppearanceMap[name];
+        return null;
+    }
+
+    // === Charge les assets depuis l’API et remplit les dictionnaires ===
+    public void loadFromAPI()
+    {
+        List<APIStuffAppearanceLoadModel> appearances;
+
+        StartCoroutine(API.GetHttp(API.BASE_URL + "/assets/appearances", (www) =>
+        {
+            if (www.Request.result == UnityWebRequest.Result.Success)
+            {
+                appearances = API.getJsonArray<APIStuffAppearanceLoadModel>(www.Content);
+
+                foreach (APIStuffAppearanceLoadModel appearance in appearances)
+                {
+                    // Add throws on a duplicate id or asset name, which stops the rest of the list
+                    // from loading. Calling this twice therefore fails on the second call.
+                    idToAppearanceMap.Add(appearance.id, appearance);
+
+                    // On enregistre les deux versions pour faciliter la recherche
+                    if (appearance.assetmale != null && appearance.assetmale.Length > 0)
+                        nameToAppearanceMap.Add(appearance.assetmale.ToLower(), appearance);
+
+                    if (appearance.assetfemale != null && appearance.assetfemale.Length > 0)
+                        nameToAppearanceMap.Add(appearance.assetfemale.ToLower(), appearance);
+                }
+            }
+
+            // Signale la fin du chargement via un event Unity
+            onAssetLoaderReady.Invoke();
+        }));
+    }
+
+    // === Converti un Part enum en index ===
+    private int getEnumIndex(PolytopeAppearance.Part part)
+    {
+        // Returns the position of the value in declaration order, not its numeric value.
+        return Array.IndexOf((PolytopeAppearance.Part[])Enum.GetValues(part.GetType()), part);
+    }
+
+    // === Ajoute une liste d’assets dans la liste à envoyer à l’API ===
+    private void ManageIndividualPart(PolytopeAppearance.Sexe sexe, PolytopeAppearance.Part part, ref List<APIStuffAppearanceModel> toSend)
+    {
+        // The indexer throws on a missing key before the null check below can run.
+        var partItems = modularAssetsMap[sexe][part];
+        if (partItems != null)
+        {
+            foreach (var item in partItems)
+            {
+                string maleAsset = null, femaleAsset = null;
+
+                if (sexe == PolytopeAppearance.Sexe.FEMALE)
+                    femaleAsset = item;
+                else
+                    maleAsset = item;
+
+                toSend.Add(new APIStuffAppearanceModel(
+                    getEnumIndex(part),
+                    maleAsset,
+                    femaleAsset
+                ));
+            }
+        }
+    }
+
+    void Update()
+    {
+        if (isFirstUpdate)
+        {
+            isFirstUpdate = false;
+        }
+    }
+}
