@@ -32,7 +32,7 @@ public class CellColorationManager : MonoBehaviour
     void Update()
     {
         // SET COLOR
-        if (gameEventManager.getBattleData().getBattleState() == ModelBattle.BattleStateEnum.PLACEMENT_PHASE) {
+        if (gameEventManager.getBattleData().getBattleState() == ModelBattle.BattleStateEnum.PREPARATION_PHASE) {
             // Only teams 1 and 2 have a placement colour; any other value keeps the previous
             // colour.
             if (teamFight == 1)

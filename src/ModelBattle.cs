@@ -93,7 +93,7 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
         {
             // Of course this call is really long but we also need 
             // EVERYTHING to be safe, especially for DEBUFF process
-            List<ModelEntity> concerned = TargetConcernedCalculator.getTargetConcerned(
+            List<ISpellLauncher> concerned = TargetConcernedCalculator.getTargetConcerned(
                 targetingFinalEffect,
                 entity,
                 impactZone,
@@ -1055,15 +1055,14 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                 obstacles.AddRange(mapRuntime.getStaticObstacles());
                 targettableSpellZone.AddRange(modelSpell.lineofsight ? ZoneCalculator.processLineOfSight(currentlyControlledEntity.getX(), currentlyControlledEntity.getY(), spellZone, obstacles) :
                     ZoneCalculator.excludeNonTargettableObstacles(spellZone, obstacles));
-                // Cells with no map data are dropped, and so are cells whose map data returns true
-                // for isaccessible.
+                // Cells with no map data are dropped, and so are cells that are not walkable.
                 targettableSpellZone.RemoveAll(x => {
                     ModelGridObject mapData = mapRuntime.getMapData(x.x, x.y);
                     if (mapData == null)
                     {
                         return true;
                     }
-                    return mapData.isaccessible;
+                    return mapData.isaccessible != ModelGridObject.IsAccessibleEnum.yes;
                 }
                 );
                 // Redone after the zones change so the impact preview matches the new zone under
@@ -1451,7 +1450,7 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                         return;
                     }
                     ModelGridObject mapData = mapRuntime.getMapData(modelGridObject.x, modelGridObject.y);
-                    if (mapData != null && !mapData.isaccessible)
+                    if (mapData != null && mapData.isaccessible == ModelGridObject.IsAccessibleEnum.yes)
                     {
                         // Cells with no map data are skipped; a cell is reachable when the path
                         // has at least one step and no more steps than the current PM, since the

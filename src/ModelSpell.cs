@@ -12,7 +12,7 @@ public class ModelSpell
     public enum TypeEffectEnum {damage,indrance,reinforcement,invocation,glyph,transformation,heal,move,movetarget}
     public enum TypeSpellEnum {passive,normal,ultimate}
     public enum TypeTargetEnum {mob,mobally,persoally,ally,everyone,ennemy,mobennemy,persoennemy,perso,emptycell,everything}
-    public enum ZoneTypeEnum {nozone,square,t,star,cross,circle,diagonalstar,line}
+    public enum ZoneTypeEnum {nozone,square,t,star,cross,circle,diagonalstar,line,singlecell}
 
     public int id;
     /// <summary>

@@ -147,6 +147,7 @@ internal class MinHeap<T> where T : HeapNode
          // Remplacer par le dernier en bas,
          // puis on trie.
          heapArray[0] = heapArray[current_heap_size - 1];
+         heapArray[0].index = 0;
          current_heap_size--;
          MinHeapify(0);
  

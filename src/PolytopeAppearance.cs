@@ -11,7 +11,7 @@ public class PolytopeAppearance : MonoBehaviour
 
     public enum Part
     {
-        HAIR, HEAD, BEARD, BODY, GAUNTLETS, LEGS, BOOTS, HELMET, CAPE
+        HAIR, HEAD, BEARD, BODY, GAUNTLETS, LEGS, BOOTS, HELMET, CAPE, ARMES
     };
 
     // Parts "par défaut"

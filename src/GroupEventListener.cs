@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by GroupManager when the group changes.
+/// </summary>
+public interface GroupEventListener
+{
+    void onGroupUpdated(GroupManager groupManager);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Which entity a MovedEntityAnimation moves.
+/// </summary>
+public enum MovedEntityAnimationType
+{
+    LAUNCHER, TARGET
+}
