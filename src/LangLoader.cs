@@ -90,8 +90,7 @@ public class LangLoader : MonoBehaviour
                 {
                     ModelVersion version = API.getJson<ModelVersion>(www.Content);
                     
-                    // With no stored version the file is refreshed, but no version is saved on
-                    // this path, so the next launch forces another refresh.
+                    // With no stored version the file is refreshed and the version saved.
                     if (PlayerPrefs.HasKey("version"))
                     {
                         if (PlayerPrefs.GetString("version") != version.majorversion + "." + version.minorversion)
@@ -110,6 +109,7 @@ public class LangLoader : MonoBehaviour
                     else
                     {
                         checkLanguageFile(filePath, true);
+                        PlayerPrefs.SetString("version", version.majorversion + "." + version.minorversion);
                     }
                 }
             }));

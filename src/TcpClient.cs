@@ -36,9 +36,9 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
 
     /// <summary>
     /// Guards clientState.sb and messageToProcess, which the socket callback thread and Update on
-    /// the main thread both touch. It is created in Start.
+    /// the main thread both touch. It exists before OnEnable's first connect.
     /// </summary>
-    private System.Threading.Mutex mutex;
+    private System.Threading.Mutex mutex = new System.Threading.Mutex(false);
 
     public bool IsConnected()
     {
@@ -150,8 +150,8 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
         {
             Debug.Log(e.ToString());
             Debug.Log("Receive - Connection probably lost ...");
-            isConnected = false;
             Disconnect();
+            isConnected = false;
         }
     }
 
@@ -208,16 +208,16 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
             else
             {
                 Debug.Log("Receive - Connection lost ...");
-                isConnected = false;
                 Disconnect();
+                isConnected = false;
             }
         }
         catch (Exception e)
         {
             Debug.Log(e.ToString());
             Debug.Log("Receive - Connection probably lost ...");
-            isConnected = false;
             Disconnect();
+            isConnected = false;
         }
     }
 
@@ -253,7 +253,6 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
     void Start()
     {
 
-        mutex = new System.Threading.Mutex(false);
     }
 
     void OnEnable()

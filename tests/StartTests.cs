@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// J1–J5: asset download, game data, log in, pseudo, lost connections.
+public class StartTests
+{
+    [Fact]
+    public void NewPlayerDownloadsTheBundlesOnceThenTheCacheServes()
+    {
+        using (TestServer server = new TestServer())
+        {
+            string profile = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            using (Player first = new Player(server, profile))
+            {
+                first.WaitFor("Canvas/Popup/Text", "Taille du téléchargement", "Mettre à jour maintenant ?");
+                first.Click("Canvas/Popup/Ok");
+                first.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
+                Assert.DoesNotContain(first.Show(), l => l.StartsWith("Canvas/DownloadingScreen"));
+                first.WaitFor("Managers/Audio: son Dreamland (loop)");
+            }
+            Assert.True(Directory.GetDirectories(Path.Combine(profile, "UnityCache")).Length >= 8);
+            using (Player second = new Player(server, profile))
+            {
+                second.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
+                Assert.DoesNotContain(second.Show(), l => l.Contains("Mettre à jour"));
+            }
+            Directory.Delete(profile, true);
+        }
+    }
+
+    [Fact]
+    public void GameDataIsFetchedAndTheLanguagesAreKeptWithTheirVersion()
+    {
+        using (TestServer server = new TestServer())
+        {
+            string profile = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+            using (Player first = new Player(server, profile))
+            {
+                first.Download();
+                first.Do("wait 1");
+            }
+            Assert.True(server.HasRequested("GET /heroes") && server.HasRequested("GET /spells") && server.HasRequested("GET /mobs"));
+            Assert.Contains("Guerrier", File.ReadAllText(Path.Combine(profile, "languages.json")));
+            Assert.Contains("\"1.2\"", File.ReadAllText(Path.Combine(profile, "playerprefs.json")));
+            lock (server.Server.Http.Requests) server.Server.Http.Requests.Clear();
+            using (Player second = new Player(server, profile))
+            {
+                second.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
+                second.Do("wait 1");
+            }
+            Assert.True(server.HasRequested("GET /versions"));
+            Assert.False(server.HasRequested("GET /languages"));
+            Directory.Delete(profile, true);
+        }
+    }
+
+    [Fact]
+    public void LoginShowsTheHomeScreenAndOpensTheChat()
+    {
+        using (TestServer server = new TestServer())
+        using (Player alice = new Player(server).Download())
+        {
+            alice.Type("Canvas/LoginScreen/LoginForm/Login", "alice");
+            alice.Type("Canvas/LoginScreen/LoginForm/Password", "wrong");
+            alice.Click("Canvas/LoginScreen/LoginForm/Connect");
+            alice.WaitFor("Canvas/MessageBox/Content Group/Text", "Message API : Identifiant ou mot de passe incorrect");
+            Assert.Contains("Canvas/LoginScreen/LoginForm/Connect: bouton", alice.Show());
+            alice.Click("Canvas/MessageBox/Ok");
+
+            // Tab moves to the password, Return logs in.
+            alice.Do("key Tab");
+            Assert.Contains("Canvas/LoginScreen/LoginForm/Password: saisie \"wrong\" (focus)", alice.Show());
+            alice.Type("Canvas/LoginScreen/LoginForm/Password", "alice-pass");
+            alice.Do("key Return");
+            alice.WaitFor("Canvas/Menu/Header/Pseudo: \"Alice (Rang JcJ : Argent)\"");
+            var screen = alice.Show();
+            Assert.Contains("Canvas/Menu/Header/Gold: \"320\"", screen);
+            Assert.Contains("Canvas/Menu/Header/Gems: \"15\"", screen);
+            Assert.Contains("Canvas/Menu/Header/XpText: \"1500/10000000\"", screen);
+            Assert.DoesNotContain(screen, l => l.StartsWith("Canvas/LoginScreen"));
+            alice.WaitFor("Canvas/Menu/Header/ChatStatus: \"OK\"");
+            Assert.NotNull(server.Server.Chat.Find("Alice"));
+        }
+    }
+
+    [Fact]
+    public void AnAccountWithoutPseudoChoosesOne()
+    {
+        using (TestServer server = new TestServer())
+        using (Player newbie = new Player(server).Download())
+        {
+            newbie.Type("Canvas/LoginScreen/LoginForm/Login", "newbie");
+            newbie.Type("Canvas/LoginScreen/LoginForm/Password", "newbie-pass");
+            newbie.Click("Canvas/LoginScreen/LoginForm/Connect");
+            newbie.WaitFor("Canvas/LoginScreen/PseudoForm/Validate");
+            newbie.Click("Canvas/LoginScreen/PseudoForm/Cancel");
+            newbie.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
+            newbie.Click("Canvas/LoginScreen/LoginForm/Connect");
+            newbie.WaitFor("Canvas/LoginScreen/PseudoForm/Validate");
+            newbie.Type("Canvas/LoginScreen/PseudoForm/Pseudo", "Alice");
+            newbie.Click("Canvas/LoginScreen/PseudoForm/Validate");
+            newbie.WaitFor("Canvas/MessageBox/Content Group/Text", "Ce pseudo est déjà pris");
+            newbie.Click("Canvas/MessageBox/Ok");
+            newbie.Type("Canvas/LoginScreen/PseudoForm/Pseudo", "Novice");
+            newbie.Click("Canvas/LoginScreen/PseudoForm/Validate");
+            newbie.WaitFor("Canvas/Menu/Header/Pseudo: \"Novice (Rang JcJ : Fer)\"");
+            Assert.Equal("Novice", server.Server.Store.ProgressByUser["newbie"].pseudo);
+        }
+    }
+
+    [Fact]
+    public void ADisconnectionFromTheServerGoesBackToTheLoginScreen()
+    {
+        using (TestServer server = new TestServer())
+        using (Player alice = new Player(server).Download().Login("alice", "alice-pass"))
+        {
+            alice.WaitFor("Canvas/Menu/Header/ChatStatus: \"OK\"");
+            Assert.True(server.Server.Send("Alice", "zz"));
+            alice.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
+            Assert.DoesNotContain(alice.Show(), l => l.StartsWith("Canvas/Menu"));
+        }
+    }
+}
