@@ -42,6 +42,9 @@ namespace GameServer
         public readonly Store Store;
         private HttpApi http;
         private ChatServer chat;
+        private BattleServer battles;
+
+        public BattleServer Battles { get { return battles; } }
 
         public HttpApi Http { get { return http; } }
 
@@ -65,12 +68,17 @@ namespace GameServer
         {
             http = new HttpApi(this, Options.HttpPort);
             chat = new ChatServer(this, Options.ChatPort);
+            battles = new BattleServer(this);
         }
 
-        /// <summary>The operator console: sends a line to a player, true when it was connected.</summary>
+        /// <summary>
+        /// The operator console: sends a line to a player on its battle's connection, or on the
+        /// chat's when it is in no battle; true when it was connected.
+        /// </summary>
         public bool Send(string pseudo, string line)
         {
-            return chat.SendTo(pseudo, line);
+            Lobby lobby = battles.LobbyOf(pseudo);
+            return lobby != null && lobby.SendTo(pseudo, line) || chat.SendTo(pseudo, line);
         }
 
         public static int FreePort(int wanted)
@@ -87,6 +95,7 @@ namespace GameServer
         {
             http?.Dispose();
             chat?.Dispose();
+            battles?.Dispose();
         }
     }
 }
