@@ -11,6 +11,8 @@ namespace Host
         static Scenes()
         {
             Engine.SceneNames.Add("Menu");
+            while (Engine.SceneNames.Count <= 2) Engine.SceneNames.Add("");
+            Engine.SceneNames[2] = "CharacterCreation";
         }
 
         public static void Build(int index)
@@ -19,6 +21,9 @@ namespace Host
             {
                 case 0:
                     new Scene0(Settings).Build();
+                    break;
+                case 2:
+                    new SceneCharacterCreation().Build();
                     break;
                 default:
                     throw new ArgumentException("no scene " + index);

@@ -27,6 +27,8 @@ namespace Host
             c => c is Slider s ? "jauge " + Num(s.value) + " [" + Num(s.minValue) + ".." + Num(s.maxValue) + "]" : null,
             c => c is Image i && i.sprite != null ? "image " + i.sprite.name : null,
             c => c is AudioSource a && a.isPlaying ? "son " + a.clip.name + (a.loop ? " (boucle)" : "") + " volume " + Num(a.volume) : null,
+            c => c is SkinnedMeshRenderer r && r.enabled ? "maillage" + (r.sharedMaterial != null ? " peau " + ColorUtility.ToHtmlStringRGB(r.sharedMaterial.GetColor("_SKINCOLOR")) + " cheveux " + ColorUtility.ToHtmlStringRGB(r.sharedMaterial.GetColor("_HAIRCOLOR")) : "") : null,
+            c => c is Outline o ? "contour " + ColorUtility.ToHtmlStringRGB(o.effectColor) : null,
         };
 
         public static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }

@@ -230,7 +230,10 @@ public class PolytopeAssetLoader : MonoBehaviour
     // === Récupère un appearance par son nom (male ou female) ===
     public APIStuffAppearanceLoadModel getAppearanceFromName(string name)
     {
-        // Keys are stored in lowercase, so lookups ignore case. Throws on a null name.
+        // Keys are stored in lowercase, so lookups ignore case. A null or empty name (a part never
+        // chosen) has no record.
+        if (name == null || name.Length == 0)
+            return null;
         name = name.ToLower();
         if (nameToAppearanceMap.ContainsKey(name))
             return nameToAppearanceMap[name];

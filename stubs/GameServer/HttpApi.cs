@@ -25,9 +25,14 @@ namespace GameServer
         /// <summary>Every request served, as "METHOD /path", for the operator (and tests) to read.</summary>
         public readonly List<string> Requests = new List<string>();
 
+        /// <summary>The appearance catalogue and the created players, kept in the state folder.</summary>
+        public readonly List<JObject> Appearances, Players;
+
         public HttpApi(Server server, int port)
         {
             this.server = server;
+            Appearances = Store.LoadState<List<JObject>>("appearances.json");
+            Players = Store.LoadState<List<JObject>>("players.json");
             Port = Server.FreePort(port);
             listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
             listener.Start();
@@ -116,6 +121,13 @@ namespace GameServer
                     return GetProgress(query["username"], query["token"], query["secret"]);
                 case "POST progress":
                     return PostProgress(JObject.Parse(body));
+                case "GET assets":
+                    if (parts.Length != 2 || parts[1] != "appearances") return null;
+                    lock (Appearances) return Ok(JsonConvert.SerializeObject(Appearances));
+                case "POST assets":
+                    return parts.Length == 2 && parts[1] == "appearances" ? PostAppearance(JObject.Parse(body)) : null;
+                case "POST players":
+                    return PostPlayer(JObject.Parse(body));
             }
             return null;
         }
@@ -177,6 +189,37 @@ namespace GameServer
                 Store.ProgressByUser[username] = progress;
                 Store.SaveProgress();
                 return Ok(progress);
+            }
+        }
+
+        /// <summary>
+        /// A catalogue entry (part type, male and female asset names) under the next id. An asset name
+        /// already in the catalogue is refused: the client indexes the catalogue by name.
+        /// </summary>
+        private Reply PostAppearance(JObject post)
+        {
+            string male = (string)post["assetmale"] ?? "", female = (string)post["assetfemale"] ?? "";
+            lock (Appearances)
+            {
+                HashSet<string> names = new HashSet<string>(Appearances.SelectMany(a => new[] { (string)a["assetmale"], (string)a["assetfemale"] })
+                    .Where(n => !string.IsNullOrEmpty(n)), StringComparer.OrdinalIgnoreCase);
+                if (names.Contains(male) || names.Contains(female)) return Error(409, "Apparence déjà enregistrée");
+                JObject appearance = new JObject { ["id"] = Appearances.Count + 1, ["type"] = (int)post["type"], ["assetmale"] = male, ["assetfemale"] = female };
+                Appearances.Add(appearance);
+                Store.SaveState("appearances.json", Appearances);
+                return Ok(appearance);
+            }
+        }
+
+        /// <summary>A created player (hero, nation, sex, appearance ids and colours), kept under the next id.</summary>
+        private Reply PostPlayer(JObject player)
+        {
+            lock (Players)
+            {
+                player["id"] = Players.Count + 1;
+                Players.Add(player);
+                Store.SaveState("players.json", Players);
+                return Ok(player);
             }
         }
 

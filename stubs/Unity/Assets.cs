@@ -2,6 +2,7 @@
 // "name[: Component, Component...]". LoadAsset<T>(name) gives a blank placeholder of T with that
 // name; a GameObject placeholder is a prefab carrying the listed components (project or stand-in
 // types by name). Resources reads the same format from the listing file StandIn.Assets.ResourcesListing.
+// "child/Component" puts the component on a child object of that name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,12 +116,22 @@ namespace StandIn
         {
             if (type == typeof(GameObject))
             {
-                return Engine.NewPrefab(name, components.Select(ComponentType).Where(t => t != null).ToArray());
+                // "child/Component" puts the component on a child of that name, as a model's mesh
+                // under its root; a renderer comes with a blank material of the asset's name.
+                GameObject prefab = Engine.NewPrefab(name, Types(components.Where(c => !c.Contains('/'))));
+                foreach (var child in components.Where(c => c.Contains('/')).GroupBy(c => c.Substring(0, c.LastIndexOf('/'))))
+                {
+                    Engine.NewPrefab(child.Key, Types(child.Select(c => c.Substring(c.LastIndexOf('/') + 1)))).transform.SetParent(prefab.transform, false);
+                }
+                foreach (Renderer r in prefab.GetComponentsInChildren<Renderer>(true)) r.sharedMaterial = new Material { name = name };
+                return prefab;
             }
             Object asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;
             return asset;
         }
+
+        private static Type[] Types(IEnumerable<string> names) { return names.Select(ComponentType).Where(t => t != null).ToArray(); }
 
         public static Type ComponentType(string name)
         {
