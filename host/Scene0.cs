@@ -33,6 +33,7 @@ namespace Host
             BuildSocial();
             BuildMatchmaking();
             BuildBattle();
+            BuildTrailerButton();
         }
 
         /// <summary>

@@ -11,6 +11,18 @@ namespace Host
         static Scenes()
         {
             Engine.SceneNames.Add("Menu");
+            Name(1, "Trailer");
+            Name(3, "AnimationTest");
+            Name(4, "MapTools");
+            Name(5, "SceneEffects");
+            Assets.ResourcesListing = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources.txt");
+        }
+
+        /// <summary>Names the scene of that build index, whatever order the names are given in.</summary>
+        private static void Name(int index, string name)
+        {
+            while (Engine.SceneNames.Count <= index) Engine.SceneNames.Add("");
+            Engine.SceneNames[index] = name;
         }
 
         public static void Build(int index)
@@ -19,6 +31,18 @@ namespace Host
             {
                 case 0:
                     new Scene0(Settings).Build();
+                    break;
+                case 1:
+                    new SceneTrailer().Build();
+                    break;
+                case 3:
+                    new SceneAnimationTest().Build();
+                    break;
+                case 4:
+                    new SceneMapTools().Build();
+                    break;
+                case 5:
+                    new SceneEffects().Build();
                     break;
                 default:
                     throw new ArgumentException("no scene " + index);

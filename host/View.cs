@@ -27,7 +27,47 @@ namespace Host
             c => c is Slider s ? "jauge " + Num(s.value) + " [" + Num(s.minValue) + ".." + Num(s.maxValue) + "]" : null,
             c => c is Image i && i.sprite != null ? "image " + i.sprite.name : null,
             c => c is AudioSource a && a.isPlaying ? "son " + a.clip.name + (a.loop ? " (boucle)" : "") + " volume " + Num(a.volume) : null,
+            // The dev scenes: the trailer, the animation test, the map tools and the scene effects.
+            c => Posed.Contains(c.GetType()) ? c.GetType().Name + " " + Pose(c.transform) : null,
+            c => c is Animator a && (!string.IsNullOrEmpty(a.playedState) || a.triggers.Count + a.bools.Count > 0) ? "animation" + (!string.IsNullOrEmpty(a.playedState) ? " " + a.playedState : "")
+                + (a.triggers.Count > 0 ? " déclencheurs " + string.Join(",", a.triggers) : "") + string.Concat(a.bools.Select(b => " " + b.Key + "=" + (b.Value ? "oui" : "non"))) : null,
+            c => c is Light l ? "lumière " + Num(l.intensity) + " " + l.color + " rotation " + Angles(l.transform.eulerAngles) : null,
+            c => c is Camera k ? "caméra " + (k.orthographic ? "orthographique" : "perspective") + " rect " + Num(k.rect.x) + "," + Num(k.rect.y) + " " + Num(k.rect.width) + "x" + Num(k.rect.height) + " " + Pose(k.transform) : null,
+            c => c is CanvasScaler s ? "ajustement largeur/hauteur " + Num(s.matchWidthOrHeight) : null,
+            c => c is SizeReporter && c.transform.parent is RectTransform p ? "taille du parent " + Num(p.sizeDelta.x) + "x" + Num(p.sizeDelta.y) : null,
+            c => c is FPSCounter ? "compteur " + Quote(GUI.lastLabel ?? "") : null,
+            c => c is RotateSkybox && RenderSettings.skybox != null ? "ciel " + RenderSettings.skybox.name + " rotation " + Num(RenderSettings.skybox.GetFloat("_Rotation")) : null,
+            c => c is SkinnedMeshRenderer r && r.enabled ? "corps " + r.sharedMesh?.name : null,
+            c => c is MeshFilter f && f.sharedMesh != null && f.sharedMesh.parts.Count > 0 ? "maillage combiné de " + f.sharedMesh.parts.Count : null,
+            c => c is MapInstantiator m ? "grille " + m.GetComponentsInChildren<BoxCollider>().Length + " cases" : null,
+            c => c is GridPreview && Gizmos.lines.Count > 0 ? "grille gizmo " + Gizmos.lines.Count + " lignes de " + Vec(Corner(Math.Min)) + " à " + Vec(Corner(Math.Max)) : null,
+            c => c is TrailerPanelManager p && p.GetComponent<Image>() != null ? "fondu " + Num(p.GetComponent<Image>().color.a) : null,
         };
+
+        /// <summary>The scripts whose object shows its position, rotation and scale (when not 1).</summary>
+        public static readonly HashSet<Type> Posed = new HashSet<Type>
+        {
+            typeof(TestAnimation), typeof(TestMove), typeof(PlayerController), typeof(PlaceGridObject), typeof(PlaceDecorationObject), typeof(Rotate360),
+            typeof(WindSimulation), typeof(RotateCamera), typeof(EmptyTile), typeof(RemoveAfterDelay), typeof(Effect11Script), typeof(BreakPrefabConnection),
+            typeof(DependantObjectsManager), typeof(CameraAutoDisable),
+        };
+
+        public static string Vec(Vector3 v) { return "(" + Num(Round(v.x)) + ", " + Num(Round(v.y)) + ", " + Num(Round(v.z)) + ")"; }
+
+        private static float Round(float f) { return (float)Math.Round(f, 2) + 0f; }
+
+        /// <summary>Euler angles in [0, 360), as the Inspector shows them.</summary>
+        private static string Angles(Vector3 e) { return Vec(new Vector3(Round(e.x) % 360, Round(e.y) % 360, Round(e.z) % 360)); }
+
+        private static string Pose(Transform t)
+        {
+            return "position " + Vec(t.position) + " rotation " + Angles(t.eulerAngles) + (t.localScale != Vector3.one ? " échelle " + Vec(t.localScale) : "");
+        }
+
+        private static Vector3 Corner(Func<float, float, float> pick)
+        {
+            return Gizmos.lines.SelectMany(l => l).Aggregate((a, b) => new Vector3(pick(a.x, b.x), pick(a.y, b.y), pick(a.z, b.z)));
+        }
 
         public static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
 

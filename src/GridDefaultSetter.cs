@@ -14,7 +14,7 @@ public class GridDefaultSetter : MonoBehaviour
         {
             // The first child found at each position key is kept. Later children with the same key
             // are queued for removal.
-            string key = o.localPosition.x.ToString() + o.localPosition.y.ToString() + o.localPosition.z.ToString();
+            string key = o.localPosition.x.ToString() + "_" + o.localPosition.y.ToString() + "_" + o.localPosition.z.ToString();
             if (grid.Contains(key))
             {
                 toRemove.Add(o.gameObject);

@@ -142,7 +142,14 @@ namespace UnityEngine
     {
         public Rendering.IndexFormat indexFormat { get; set; }
 
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) { }
+        /// <summary>The meshes that CombineMeshes merged into this one.</summary>
+        public readonly List<Mesh> parts = new List<Mesh>();
+
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
+        {
+            parts.Clear();
+            foreach (CombineInstance c in combine) if (c.mesh != null) parts.Add(c.mesh);
+        }
     }
 
     public struct CombineInstance
@@ -338,9 +345,14 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
 
-        public static Matrix4x4 matrix { get; set; }
+        public static Matrix4x4 matrix { get; set; } = new Matrix4x4 { rotation = Quaternion.identity, scale = Vector3.one };
 
-        public static void DrawLine(Vector3 from, Vector3 to) { }
+        /// <summary>The lines drawn (world space) since the host's Scene view last cleared them.</summary>
+        public static readonly List<Vector3[]> lines = new List<Vector3[]>();
+
+        public static void DrawLine(Vector3 from, Vector3 to) { lines.Add(new[] { World(from), World(to) }); }
+
+        private static Vector3 World(Vector3 p) { return matrix.translation + matrix.rotation * Vector3.Scale(matrix.scale, p); }
     }
 
     public enum TextAnchor { UpperLeft = 0 }
