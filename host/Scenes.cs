@@ -10,9 +10,8 @@ namespace Host
 
         static Scenes()
         {
-            Engine.SceneNames.Add("Menu");
-            while (Engine.SceneNames.Count <= 2) Engine.SceneNames.Add("");
-            Engine.SceneNames[2] = "CharacterCreation";
+            Engine.SceneNames.AddRange(new[] { "Menu", "Trailer", "CharacterCreation", "AnimationTest", "MapTools", "SceneEffects" });
+            Assets.ResourcesListing = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources.txt");
         }
 
         public static void Build(int index)
@@ -22,8 +21,20 @@ namespace Host
                 case 0:
                     new Scene0(Settings).Build();
                     break;
+                case 1:
+                    new SceneTrailer().Build();
+                    break;
                 case 2:
                     new SceneCharacterCreation().Build();
+                    break;
+                case 3:
+                    new SceneAnimationTest().Build();
+                    break;
+                case 4:
+                    new SceneMapTools().Build();
+                    break;
+                case 5:
+                    new SceneEffects().Build();
                     break;
                 default:
                     throw new ArgumentException("no scene " + index);
