@@ -26,6 +26,7 @@ namespace Host
             c => c is Toggle t ? "case " + (t.isOn ? "[x]" : "[ ]") + Off(t.interactable) : null,
             c => c is Slider s ? "jauge " + Num(s.value) + " [" + Num(s.minValue) + ".." + Num(s.maxValue) + "]" : null,
             c => c is Image i && i.sprite != null ? "image " + i.sprite.name : null,
+            c => c is Image i && i.sprite != null && i.color != Color.white ? "couleur " + ColorUtility.ToHtmlStringRGB(i.color) : null,
             c => c is AudioSource a && a.isPlaying ? "son " + a.clip.name + (a.loop ? " (boucle)" : "") + " volume " + Num(a.volume) : null,
         };
 

@@ -116,6 +116,12 @@ namespace GameServer
                     return GetProgress(query["username"], query["token"], query["secret"]);
                 case "POST progress":
                     return PostProgress(JObject.Parse(body));
+                case "GET friends":
+                    return GetFriends(query["username"], query["token"]);
+                case "POST friends":
+                case "PUT friends":
+                case "DELETE friends":
+                    return ChangeFriendship(string.Join(" ", parts.Prepend(method)), query["username"], query["token"], query["pseudofriend"]);
             }
             return null;
         }
@@ -178,6 +184,63 @@ namespace GameServer
                 Store.SaveProgress();
                 return Ok(progress);
             }
+        }
+
+        private string PseudoOf(string username, string token)
+        {
+            if (Store.FindSession(username, token) == null) return null;
+            lock (Store) return Store.ProgressByUser.TryGetValue(username, out Progress p) ? p.pseudo : null;
+        }
+
+        /// <summary>The asking player's friendships, each with the status seen from its side.</summary>
+        private Reply GetFriends(string username, string token)
+        {
+            string me = PseudoOf(username, token);
+            if (me == null) return Error(401, "Session invalide");
+            var friends = server.Friends.Of(me).Select(f =>
+            {
+                Progress p = Store.ProgressOfPseudo(f.Other(me)) ?? new Progress();
+                string status = f.accepted ? "accepted" : f.destination == me ? "requested" : "waitingforacceptation";
+                return new { f.id, friendPseudo = f.Other(me), friendXp = p.xp, friendshipStatus = status, scorePVP = p.scorepvp };
+            });
+            return Ok(new { friends = friends.ToList() });
+        }
+
+        /// <summary>Ask (POST), accept (PUT), refuse or cancel (PUT refuse), delete (DELETE); both players get FU.</summary>
+        private Reply ChangeFriendship(string action, string username, string token, string other)
+        {
+            string me = PseudoOf(username, token);
+            if (me == null) return Error(401, "Session invalide");
+            if (other == null || other == me || Store.UserOfPseudo(other) == null) return Error(404, "Joueur introuvable");
+            Friendships friends = server.Friends;
+            lock (friends)
+            {
+                Friendship f = friends.Between(me, other);
+                switch (action)
+                {
+                    case "POST friends":
+                        if (f != null) return Error(409, "Déjà dans vos contacts");
+                        friends.Ask(me, other);
+                        break;
+                    case "PUT friends":
+                        if (f == null || f.accepted || f.destination != me) return Error(404, "Aucune invitation de ce joueur");
+                        f.accepted = true;
+                        friends.Save();
+                        break;
+                    case "PUT friends refuse":
+                        if (f == null || f.accepted) return Error(404, "Aucune invitation en cours");
+                        friends.Remove(f);
+                        break;
+                    case "DELETE friends":
+                        if (f == null || !f.accepted) return Error(404, "Ce joueur n'est pas dans vos amis");
+                        friends.Remove(f);
+                        break;
+                    default:
+                        return null;
+                }
+            }
+            server.Chat.FriendshipChanged(me, other);
+            return Ok(new { success = true });
         }
 
         public void Dispose()

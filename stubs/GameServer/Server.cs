@@ -40,6 +40,7 @@ namespace GameServer
     {
         public readonly ServerOptions Options;
         public readonly Store Store;
+        public readonly Friendships Friends;
         private HttpApi http;
         private ChatServer chat;
         private BattleServer battles;
@@ -54,6 +55,7 @@ namespace GameServer
         {
             Options = options;
             Store = new Store(options.DataDir, options.StateDir);
+            Friends = new Friendships(Store);
         }
 
         public int HttpPort { get { return http.Port; } }

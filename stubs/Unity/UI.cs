@@ -307,9 +307,15 @@ namespace StandIn
             return false;
         }
 
-        /// <summary>Types into an InputField: focus, then the whole text.</summary>
+        /// <summary>Types into an InputField (focus, then the whole text) or a TMP_InputField.</summary>
         public static bool Type(GameObject target, string text)
         {
+            TMPro.TMP_InputField tmp = target != null && target.activeInHierarchy ? target.GetComponent<TMPro.TMP_InputField>() : null;
+            if (tmp != null && tmp.interactable)
+            {
+                tmp.text = text;
+                return true;
+            }
             InputField field = target != null && target.activeInHierarchy ? target.GetComponent<InputField>() : null;
             if (field == null || !field.interactable) return false;
             field.ActivateInputField();
