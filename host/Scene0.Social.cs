@@ -45,6 +45,27 @@ namespace Host
             Kit.Button(details.gameObject, "Delete", "Supprimer", details, "onDeleteFriendButtonClicked");
             Kit.Button(details.gameObject, "Close", "Fermer", details.gameObject, "SetActive", false);
             lem.friendDetailsManager = details;
+
+            // The group: its manager starts with the scene, its panel shows from two members on, the leader
+            // first; the home's play button (the menu's own when it has one) is the leader's only.
+            GroupManager group = Kit.Add<GroupManager>("Group", canvas);
+            GameObject panel = Kit.Obj("Panel", group.gameObject, false);
+            Kit.Set(group, "groupGameObject", panel);
+            ModelGroupPlayerSlot[] slots = new ModelGroupPlayerSlot[3];
+            for (int i = 0; i < 3; i++)
+            {
+                ModelGroupPlayerSlot slot = slots[i] = Kit.Add<ModelGroupPlayerSlot>("Slot", panel);
+                Kit.Set(slot, "PlayerStatusDot", Dot(slot.gameObject));
+                Kit.Set(slot, "OnlineColor", Online);
+                Kit.Set(slot, "OfflineColor", Offline);
+                Kit.Set(slot, "NoInformationColor", NoInformation);
+                Kit.Set(slot, "PlayerNameText", Kit.Label(slot.gameObject, "Name"));
+                Kit.Set(slot, "RemovePlayerButton", Kit.Button(slot.gameObject, "Leave", "Quitter", slot, "onQuitGroupButtonClicked"));
+                Kit.Set(slot, "gameEventManager", lem);
+            }
+            Kit.Set(group, "groupPlayerSlots", slots);
+            Button play = lem.HomeSubScreen.transform.Find("Play")?.GetComponent<Button>() ?? Kit.Button(lem.HomeSubScreen, "Play", "Jouer", lem, "onPlayButtonClicked");
+            Kit.Set(group, "playButton", play);
         }
 
         /// <summary>A presence dot: its colour tells online, offline or unknown.</summary>

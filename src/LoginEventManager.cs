@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 
-public class LoginEventManager : MonoBehaviour
+public class LoginEventManager : MonoBehaviour, GroupEventListener
 {
     public bool DEBUG = false;
 
@@ -1064,6 +1064,7 @@ public class LoginEventManager : MonoBehaviour
         }
 
         chatNetworkManager.SetActive(true);
+        GroupManager.getInstance().setEventListener(this);
     }
 
     /**
@@ -1800,6 +1801,11 @@ public class LoginEventManager : MonoBehaviour
                 this.resetMenu(false);
             }
         }
+    }
+
+    public void onGroupUpdated(GroupManager groupManager)
+    {
+        this.onGroupUpdated();
     }
 
 }

@@ -1,6 +1,7 @@
 using Xunit;
 
-// J10–J12: friend list, managing friends, private chat; two players against one server.
+// J10–J14: friend list, managing friends, private chat, group, friendly battle; two or three
+// players against one server.
 public class SocialTests
 {
     private const string Row = "Canvas/Menu/Friends/List/Friend(Clone)";
@@ -115,6 +116,112 @@ public class SocialTests
                 alice.Type("ChatNetworkManager/Chat/Input", "Tu es là ?");
                 alice.Click("ChatNetworkManager/Chat/Send");
                 alice.WaitFor("ChatNetworkManager/Chat/Lines", "<b>Bob</b> n'est pas connecté !");
+            }
+        }
+    }
+
+    private const string Popup = "Canvas/Popup/Text: \"";
+
+    /// <summary>Opens the details card of the friend in that row and clicks one of its invitations.</summary>
+    private static void Invite(Player p, int row, string button)
+    {
+        p.Click(Row + "[" + row + "]/Menu");
+        p.Click("Canvas/FriendDetails/" + button);
+    }
+
+    private static void Answer(Player p, string popup, string button = "Ok")
+    {
+        p.WaitFor(Popup + popup + "\"");
+        p.Click("Canvas/Popup/" + button);
+    }
+
+    [Fact]
+    public void GroupInvitationsErrorsPanelLeaveAndDisband()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.Server.Store.ProgressByUser["newbie"] = new GameServer.Progress { pseudo = "Dave" };
+            Befriend(server, "Alice", "Bob");
+            Befriend(server, "Alice", "Carol");
+            Befriend(server, "Bob", "Carol");
+            Befriend(server, "Alice", "Dave");
+            using (Player alice = Start(server, "alice"))
+            using (Player bob = Start(server, "bob"))
+            using (Player carol = Start(server, "carol"))
+            {
+                alice.WaitFor(Row + "[2]/Pseudo: \"Dave\"");
+                carol.WaitFor(Row + "[1]/Pseudo: \"Bob\"");
+                Invite(alice, 2, "InviteGroup");
+                Answer(alice, "Le contact invité n'est pas connecté ...");
+
+                bob.Click("Canvas/Menu/Home/Play");
+                Invite(alice, 0, "InviteGroup");
+                Invite(carol, 1, "InviteGroup");
+                Answer(carol, "Le contact invité n'est pas disponible ...");
+                Answer(bob, "Alice vous invite à rejoindre son groupe ...", "Cancel");
+                Answer(alice, "Le contact invité a décliné l'invitation ...");
+                Invite(alice, 0, "InviteGroup");
+                Answer(alice, "En attente de réponse de Bob ...");
+                Answer(bob, "L'invitation a été annulée");
+
+                Invite(alice, 0, "InviteGroup");
+                bob.WaitFor(Popup + "Alice vous invite");
+                Assert.DoesNotContain(bob.Show(), l => l.StartsWith("Canvas/Menu/Home"));
+                bob.Click("Canvas/Popup/Ok");
+                alice.WaitFor("Canvas/Group/Panel/Slot[1]/Name: \"Bob\"");
+                alice.WaitGone(Popup);
+                Assert.Contains("Canvas/Group/Panel/Slot[0]/Name: \"Alice\"", alice.Show());
+                Assert.Contains("Canvas/Menu/Home/Play: bouton", alice.Show());
+                bob.WaitFor("Canvas/Menu/Home/Play: bouton (inactif)");
+                Assert.Contains("Canvas/Group/Panel/Slot[0]/Dot: couleur 00FF00", bob.Show());
+
+                Invite(alice, 0, "InviteGroup");
+                Answer(alice, "Le contact invité fait déjà parti du groupe ...");
+                Invite(bob, 1, "InviteGroup");
+                Answer(bob, "Vous n'êtes pas chef de groupe, impossible d'inviter quelqu'un ...");
+                Invite(alice, 1, "InviteGroup");
+                Answer(carol, "Alice vous invite à rejoindre son groupe ...");
+                carol.WaitFor("Canvas/Group/Panel/Slot[2]/Name");
+                Invite(alice, 2, "InviteGroup");
+                Answer(alice, "Le groupe est déjà plein ...");
+
+                bob.Click("Canvas/Group/Panel/Slot[1]/Leave");
+                bob.WaitGone("Canvas/Group/Panel");
+                carol.WaitGone("Canvas/Group/Panel/Slot[2]");
+                Assert.Contains("Canvas/Group/Panel/Slot[1]/Name: \"Carol\"", carol.Show());
+                alice.Click("Canvas/Group/Panel/Slot[0]/Leave");
+                carol.WaitGone("Canvas/Group/Panel");
+                alice.WaitGone("Canvas/Group/Panel");
+            }
+        }
+    }
+
+    [Fact]
+    public void AFriendlyBattleIsRefusedCancelledThenAcceptedAndBothJoinItsLobby()
+    {
+        using (TestServer server = new TestServer())
+        {
+            Befriend(server, "Alice", "Bob");
+            using (Player alice = Start(server, "alice"))
+            using (Player bob = Start(server, "bob"))
+            {
+                Invite(alice, 0, "InviteBattle");
+                Answer(bob, "Alice vous invite pour un combat amical ...", "Cancel");
+                Answer(alice, "Le contact invité a décliné l'invitation ...");
+                alice.Click("Canvas/FriendDetails/InviteBattle");
+                Answer(alice, "En attente de réponse de Bob ...");
+                Answer(bob, "L'invitation a été annulée");
+
+                alice.Click("Canvas/FriendDetails/InviteBattle");
+                Answer(bob, "Alice vous invite pour un combat amical ...");
+                alice.WaitGone(Popup);
+                GameServer.Lobby lobby = null;
+                for (int i = 0; i < 200 && !(lobby != null && lobby.Find("Alice") != null && lobby.Find("Bob") != null); i++)
+                {
+                    alice.Do("wait 0.1");
+                    lobby = server.Server.Battles.LobbyOf("Bob");
+                }
+                Assert.True(lobby.Find("Alice") != null && lobby.Find("Bob") != null);
             }
         }
     }
