@@ -27,11 +27,19 @@ namespace Host
             c => c is Slider s ? "jauge " + Num(s.value) + " [" + Num(s.minValue) + ".." + Num(s.maxValue) + "]" : null,
             c => c is Image i && i.sprite != null ? "image " + i.sprite.name : null,
             c => c is AudioSource a && a.isPlaying ? "son " + a.clip.name + (a.loop ? " (boucle)" : "") + " volume " + Num(a.volume) : null,
+            c => c is ParticleSystem p ? "particules" + (p.isPlaying ? " en cours" : "") : null,
+            c => c is Light l ? "lumière " + Num(l.intensity) : null,
+            c => c is Rotate360 r ? "tourne " + Num(r.transform.localEulerAngles.y) + "°" : null,
+            c => c is UnityEngine.Video.VideoPlayer v ? "vidéo " + System.IO.Path.GetFileName(v.url) : null,
+            c => c is SettingsManager m && m.mixer != null ? "mixeur musique " + Mixer(m, "musicVolume") + " sorts " + Mixer(m, "spellVolume") + ", qualité " + QualitySettings.qualityLevel
+                + " (" + QualitySettings.renderPipeline?.name + "), " + Application.targetFrameRate + " ips, vsync " + QualitySettings.vSyncCount : null,
         };
 
         public static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
 
         public static string Num(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
+
+        private static string Mixer(SettingsManager m, string parameter) { return m.mixer.GetFloat(parameter, out float v) ? Num(v) : "-"; }
 
         private static string Off(bool interactable) { return interactable ? "" : " (inactif)"; }
 

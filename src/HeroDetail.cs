@@ -176,13 +176,21 @@ public class HeroDetail : MonoBehaviour
             iconSelected.sprite = SpellsLoader.getInstance().getSpellsSpriteMap()[idSpell];
             containerHeroStat.SetActive(false);
 
+            // A spell that names a video shows it in place of the background once it is loaded.
+            videoPlayer.gameObject.SetActive(false);
+            background.SetActive(true);
+            if (!string.IsNullOrEmpty(spell.pathvideo))
+            {
+                StartCoroutine(loadVideo(spell.pathvideobundlename, spell.pathvideo));
+            }
+
             currentIdSpellSelected = idSpell;
         }
     }
 
     /// <summary>
-    /// Copies a video asset out of an already loaded bundle into persistentDataPath and points the
-    /// player at that file; the bundle must be in the map or the indexer throws.
+    /// Copies a video asset out of an already loaded bundle into persistentDataPath, points the
+    /// player at that file and shows it; the bundle must be in the map or the indexer throws.
     /// </summary>
     IEnumerator loadVideo(string bundlename, string pathvideo)
     {
@@ -194,6 +202,8 @@ public class HeroDetail : MonoBehaviour
         string filePath = Application.persistentDataPath + "/" + pathvideo + ".mp4";
        
         videoPlayer.url = filePath;
+        videoPlayer.gameObject.SetActive(true);
+        background.SetActive(false);
     }
 
     // Start is called before the first frame update

@@ -307,9 +307,15 @@ namespace StandIn
             return false;
         }
 
-        /// <summary>Types into an InputField: focus, then the whole text.</summary>
+        /// <summary>Types into an InputField: focus, then the whole text; on a Slider, drags it to the typed value.</summary>
         public static bool Type(GameObject target, string text)
         {
+            Slider slider = target != null && target.activeInHierarchy ? target.GetComponent<Slider>() : null;
+            if (slider != null && slider.interactable && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+            {
+                slider.value = value;
+                return true;
+            }
             InputField field = target != null && target.activeInHierarchy ? target.GetComponent<InputField>() : null;
             if (field == null || !field.interactable) return false;
             field.ActivateInputField();
