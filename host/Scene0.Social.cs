@@ -64,7 +64,7 @@ namespace Host
                 Kit.Set(slot, "gameEventManager", lem);
             }
             Kit.Set(group, "groupPlayerSlots", slots);
-            Button play = lem.HomeSubScreen.transform.Find("Play")?.GetComponent<Button>() ?? Kit.Button(lem.HomeSubScreen, "Play", "Jouer", lem, "onPlayButtonClicked");
+            Button play = lem.HomeSubScreen.transform.Find("Play").GetComponent<Button>();
             Kit.Set(group, "playButton", play);
         }
 

@@ -45,6 +45,11 @@ namespace Host
             c => c is MapInstantiator m ? "grille " + m.GetComponentsInChildren<BoxCollider>().Length + " cases" : null,
             c => c is GridPreview && Gizmos.lines.Count > 0 ? "grille gizmo " + Gizmos.lines.Count + " lignes de " + Vec(Corner(Math.Min)) + " à " + Vec(Corner(Math.Max)) : null,
             c => c is TrailerPanelManager p && p.GetComponent<Image>() != null ? "fondu " + Num(p.GetComponent<Image>().color.a) : null,
+            c => c is ParticleSystem p ? "particules" + (p.isPlaying ? " en cours" : "") : null,
+            c => c is Rotate360 r ? "tourne " + Num(r.transform.localEulerAngles.y) + "°" : null,
+            c => c is UnityEngine.Video.VideoPlayer v ? "vidéo " + System.IO.Path.GetFileName(v.url) : null,
+            c => c is SettingsManager m && m.mixer != null ? "mixeur musique " + Mixer(m, "musicVolume") + " sorts " + Mixer(m, "spellVolume") + ", qualité " + QualitySettings.qualityLevel
+                + " (" + QualitySettings.renderPipeline?.name + "), " + Application.targetFrameRate + " ips, vsync " + QualitySettings.vSyncCount : null,
         };
 
         /// <summary>The scripts whose object shows its position, rotation and scale (when not 1).</summary>
@@ -75,6 +80,8 @@ namespace Host
         public static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
 
         public static string Num(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
+
+        private static string Mixer(SettingsManager m, string parameter) { return m.mixer.GetFloat(parameter, out float v) ? Num(v) : "-"; }
 
         private static string Off(bool interactable) { return interactable ? "" : " (inactif)"; }
 

@@ -307,16 +307,26 @@ namespace StandIn
             return false;
         }
 
-        /// <summary>Types into an InputField (focus, then the whole text) or a TMP_InputField.</summary>
+        /// <summary>
+        /// Types into an InputField (focus, then the whole text) or a TMP_InputField; on a Slider,
+        /// drags it to the typed value.
+        /// </summary>
         public static bool Type(GameObject target, string text)
         {
-            TMPro.TMP_InputField tmp = target != null && target.activeInHierarchy ? target.GetComponent<TMPro.TMP_InputField>() : null;
+            if (target == null || !target.activeInHierarchy) return false;
+            TMPro.TMP_InputField tmp = target.GetComponent<TMPro.TMP_InputField>();
             if (tmp != null && tmp.interactable)
             {
                 tmp.text = text;
                 return true;
             }
-            InputField field = target != null && target.activeInHierarchy ? target.GetComponent<InputField>() : null;
+            Slider slider = target.GetComponent<Slider>();
+            if (slider != null && slider.interactable && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+            {
+                slider.value = value;
+                return true;
+            }
+            InputField field = target.GetComponent<InputField>();
             if (field == null || !field.interactable) return false;
             field.ActivateInputField();
             field.text = text;
