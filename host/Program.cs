@@ -51,6 +51,8 @@ namespace Host
                 if (running) commands.Frame();
             }
             server?.Dispose();
+            // The player's process ends with the game, its threads (the battle's path zone worker) too.
+            Environment.Exit(0);
             return 0;
         }
     }

@@ -27,11 +27,18 @@ namespace Host
             c => c is Slider s ? "jauge " + Num(s.value) + " [" + Num(s.minValue) + ".." + Num(s.maxValue) + "]" : null,
             c => c is Image i && i.sprite != null ? "image " + i.sprite.name : null,
             c => c is AudioSource a && a.isPlaying ? "son " + a.clip.name + (a.loop ? " (boucle)" : "") + " volume " + Num(a.volume) : null,
+            c => c is CellColorationManager m ? "cellule " + Cell(m.transform) + (m.isAccessible != ModelGridObject.IsAccessibleEnum.yes ? " non accessible" : "")
+                + (m.teamFight > 0 ? " départ équipe " + m.teamFight : "") + Colour(m.GetComponent<Renderer>().sharedMaterial.color) : null,
+            c => c is AnimatedEntity e ? "personnage en " + Cell(e.transform) : null,
         };
 
         public static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
 
         public static string Num(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
+
+        private static string Cell(Transform t) { return Mathf.RoundToInt(t.position.x) + "," + Mathf.RoundToInt(t.position.z); }
+
+        private static string Colour(Color c) { return c.a > 0 ? " couleur " + ColorUtility.ToHtmlStringRGB(c) : ""; }
 
         private static string Off(bool interactable) { return interactable ? "" : " (inactif)"; }
 

@@ -60,6 +60,8 @@ public class ControlledEntitySelectorManager : MonoBehaviour
             list.ForEach(x => { x.transform.parent = null; Destroy(x); });
             heroesSlots.Clear();
             heroesToggles.Clear();
+            // The first toggle is turned on below without its listener, so the index follows it here.
+            currentSlotSelectionIndex = 0;
         }
 
         if (HeroSlotContainer.transform.childCount == 0)

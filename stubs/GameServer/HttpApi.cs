@@ -110,6 +110,8 @@ namespace GameServer
                 case "GET heroes":
                 case "GET mobs":
                     return DataFile(parts[0] + ".json");
+                case "GET maps":
+                    return parts.Length == 2 && int.TryParse(parts[1], out int map) ? DataFile("maps/" + map + ".json") : null;
                 case "POST authenticate":
                     return Authenticate(JObject.Parse(body));
                 case "GET progress":
@@ -159,7 +161,14 @@ namespace GameServer
             session.secret = secret;
             Progress progress;
             lock (Store) Store.ProgressByUser.TryGetValue(username, out progress);
-            return progress == null ? Error(404, "Aucun pseudo pour ce compte") : Ok(progress);
+            if (progress == null) return Error(404, "Aucun pseudo pour ce compte");
+            // A player in a running lobby is given its address, to join it again.
+            Lobby lobby = server.Battles.LobbyOf(progress.pseudo);
+            if (lobby == null) return Ok(progress);
+            JObject running = JObject.FromObject(progress);
+            running["ip"] = IPAddress.Loopback.ToString();
+            running["port"] = lobby.Port;
+            return Ok(running.ToString(Formatting.None));
         }
 
         private Reply PostProgress(JObject post)

@@ -2,6 +2,8 @@
 // "name[: Component, Component...]". LoadAsset<T>(name) gives a blank placeholder of T with that
 // name; a GameObject placeholder is a prefab carrying the listed components (project or stand-in
 // types by name). Resources reads the same format from the listing file StandIn.Assets.ResourcesListing.
+// What a line can't give (a field that refers to another asset, as a prefab's Inspector sets it)
+// the host gives through StandIn.Assets.Finishers: by component type, run on each loaded prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -110,12 +112,20 @@ namespace StandIn
         /// <summary>The listing file (bundle format) that Resources reads; set by the host.</summary>
         public static string ResourcesListing;
 
+        /// <summary>Set by the host: fills a loaded prefab's component of that type, as its Inspector would.</summary>
+        public static readonly Dictionary<Type, Action<Component>> Finishers = new Dictionary<Type, Action<Component>>();
+
         /// <summary>A blank asset of type with that name; a GameObject is a prefab with the named components.</summary>
         public static Object Placeholder(string name, Type type, string[] components)
         {
             if (type == typeof(GameObject))
             {
-                return Engine.NewPrefab(name, components.Select(ComponentType).Where(t => t != null).ToArray());
+                GameObject prefab = Engine.NewPrefab(name, components.Select(ComponentType).Where(t => t != null).ToArray());
+                foreach (Component c in prefab.GetComponents<Component>())
+                {
+                    if (Finishers.TryGetValue(c.GetType(), out Action<Component> finish)) finish(c);
+                }
+                return prefab;
             }
             Object asset = (Object)Activator.CreateInstance(type, true);
             asset.name = name;

@@ -192,7 +192,9 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
-                contract.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                // A class without a parameterless constructor is made without running one, as Unity does.
+                bool plain = objectType.IsValueType || objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                contract.DefaultCreator = () => plain ? Activator.CreateInstance(objectType, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
                 contract.DefaultCreatorNonPublic = false;
                 return contract;
             }
