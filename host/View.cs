@@ -50,6 +50,9 @@ namespace Host
             c => c is UnityEngine.Video.VideoPlayer v ? "vidéo " + System.IO.Path.GetFileName(v.url) : null,
             c => c is SettingsManager m && m.mixer != null ? "mixeur musique " + Mixer(m, "musicVolume") + " sorts " + Mixer(m, "spellVolume") + ", qualité " + QualitySettings.qualityLevel
                 + " (" + QualitySettings.renderPipeline?.name + "), " + Application.targetFrameRate + " ips, vsync " + QualitySettings.vSyncCount : null,
+            c => c is CellColorationManager m ? "cellule " + Cell(m.transform) + (m.isAccessible != ModelGridObject.IsAccessibleEnum.yes ? " non accessible" : "")
+                + (m.teamFight > 0 ? " départ équipe " + m.teamFight : "") + Colour(m.GetComponent<Renderer>().sharedMaterial.color) : null,
+            c => c is AnimatedEntity e ? "personnage en " + Cell(e.transform) : null,
         };
 
         /// <summary>The scripts whose object shows its position, rotation and scale (when not 1).</summary>
@@ -82,6 +85,10 @@ namespace Host
         public static string Num(float f) { return f.ToString("0.##", CultureInfo.InvariantCulture); }
 
         private static string Mixer(SettingsManager m, string parameter) { return m.mixer.GetFloat(parameter, out float v) ? Num(v) : "-"; }
+
+        private static string Cell(Transform t) { return Mathf.RoundToInt(t.position.x) + "," + Mathf.RoundToInt(t.position.z); }
+
+        private static string Colour(Color c) { return c.a > 0 ? " couleur " + ColorUtility.ToHtmlStringRGB(c) : ""; }
 
         private static string Off(bool interactable) { return interactable ? "" : " (inactif)"; }
 

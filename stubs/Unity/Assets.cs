@@ -3,6 +3,8 @@
 // name; a GameObject placeholder is a prefab carrying the listed components (project or stand-in
 // types by name). Resources reads the same format from the listing file StandIn.Assets.ResourcesListing.
 // "child/Component" puts the component on a child object of that name.
+// What a line can't give (a field that refers to another asset, as a prefab's Inspector sets it)
+// the host gives through StandIn.Assets.Finishers: by component type, run on each loaded prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -111,6 +113,9 @@ namespace StandIn
         /// <summary>The listing file (bundle format) that Resources reads; set by the host.</summary>
         public static string ResourcesListing;
 
+        /// <summary>Set by the host: fills a loaded prefab's component of that type, as its Inspector would.</summary>
+        public static readonly Dictionary<Type, Action<Component>> Finishers = new Dictionary<Type, Action<Component>>();
+
         /// <summary>A blank asset of type with that name; a GameObject is a prefab with the named components.</summary>
         public static Object Placeholder(string name, Type type, string[] components)
         {
@@ -124,6 +129,10 @@ namespace StandIn
                     Engine.NewPrefab(child.Key, Types(child.Select(c => c.Substring(c.LastIndexOf('/') + 1)))).transform.SetParent(prefab.transform, false);
                 }
                 foreach (Renderer r in prefab.GetComponentsInChildren<Renderer>(true)) r.sharedMaterial = new Material { name = name };
+                foreach (Component c in prefab.GetComponentsInChildren<Component>(true))
+                {
+                    if (Finishers.TryGetValue(c.GetType(), out Action<Component> finish)) finish(c);
+                }
                 return prefab;
             }
             Object asset = (Object)Activator.CreateInstance(type, true);
