@@ -221,21 +221,9 @@ namespace Host
             Kit.On(settingsManager.spellVolumeSlider.onValueChanged, settingsManager, "onSpellEffectLevelVolumeChanged");
             settingsManager.presetQualities = new RenderPipelineAsset[6];
             for (int i = 0; i < 6; i++) settingsManager.presetQualities[i] = new UniversalRenderPipelineAsset { name = "Quality" + i };
-            settingsManager.presetQualitySelector = SelectField(tabs.GraphicsSettingsTab, "Quality", new List<string> { "Très basse", "Basse", "Moyenne", "Haute", "Très haute", "Ultra" }, settingsManager, "onQualityPresetChanged");
-            settingsManager.graphicsVSyncSelector = SelectField(tabs.GraphicsSettingsTab, "FrameRate", new List<string> { "24 ips", "30 ips", "60 ips", "72 ips", "144 ips", "240 ips", "Illimité" }, settingsManager, "onVSyncChanged");
+            settingsManager.presetQualitySelector = Kit.SelectField(tabs.GraphicsSettingsTab, "Quality", new List<string> { "Très basse", "Basse", "Moyenne", "Haute", "Très haute", "Ultra" }, settingsManager, "onQualityPresetChanged");
+            settingsManager.graphicsVSyncSelector = Kit.SelectField(tabs.GraphicsSettingsTab, "FrameRate", new List<string> { "24 ips", "30 ips", "60 ips", "72 ips", "144 ips", "240 ips", "Illimité" }, settingsManager, "onVSyncChanged");
             Kit.Button(s, "Back", "Retour", lem, "onSettingBackButtonClick");
-        }
-
-        /// <summary>A SelectFieldManager: the value between two arrows, its change sent to method on target.</summary>
-        private static SelectFieldManager SelectField(GameObject parent, string name, List<string> values, Object target, string method)
-        {
-            SelectFieldManager field = Kit.Add<SelectFieldManager>(name, parent);
-            field.Values = values;
-            field.previousArrowGO = Kit.Button(field.gameObject, "Previous", "<", field, "switchToPreviousValue");
-            field.text = Kit.Tmp(field.gameObject, "Value");
-            field.nextArrowGO = Kit.Button(field.gameObject, "Next", ">", field, "switchToNextValue");
-            Kit.On(field.onValueChanged, target, method);
-            return field;
         }
     }
 }

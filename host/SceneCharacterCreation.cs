@@ -154,24 +154,12 @@ namespace Host
             CharacterCreationMenuManager menu = Kit.Add<CharacterCreationMenuManager>("Appearance", parent);
             menu.appearance = appearance;
             GameObject go = menu.gameObject;
-            menu.SexSelectField = SelectField(go, "Sex", new List<string> { "Homme", "Femme" }, menu, "onSelectedSexChanged").gameObject;
+            menu.SexSelectField = Kit.SelectField(go, "Sex", new List<string> { "Homme", "Femme" }, menu, "onSelectedSexChanged").gameObject;
             menu.HasHairCheckbox = Check(go, "HasHair", "Cheveux", true, menu);
-            menu.HairSelectField = SelectField(go, "Hair", new List<string>(), menu, "updateAppearance").gameObject;
-            menu.HeadSelectField = SelectField(go, "Head", new List<string>(), menu, "updateAppearance").gameObject;
+            menu.HairSelectField = Kit.SelectField(go, "Hair", new List<string>(), menu, "updateAppearance").gameObject;
+            menu.HeadSelectField = Kit.SelectField(go, "Head", new List<string>(), menu, "updateAppearance").gameObject;
             menu.HasBeardCheckbox = Check(go, "HasBeard", "Barbe", false, menu);
-            menu.BeardSelectField = SelectField(go, "Beard", new List<string>(), menu, "updateAppearance").gameObject;
-        }
-
-        /// <summary>A SelectFieldManager: the value between two arrows, its change sent to method on target.</summary>
-        private static SelectFieldManager SelectField(GameObject parent, string name, List<string> values, Object target, string method)
-        {
-            SelectFieldManager field = Kit.Add<SelectFieldManager>(name, parent);
-            field.Values = values;
-            field.previousArrowGO = Kit.Button(field.gameObject, "Previous", "<", field, "switchToPreviousValue");
-            field.text = Kit.Tmp(field.gameObject, "Value");
-            field.nextArrowGO = Kit.Button(field.gameObject, "Next", ">", field, "switchToNextValue");
-            Kit.On(field.onValueChanged, target, method);
-            return field;
+            menu.BeardSelectField = Kit.SelectField(go, "Beard", new List<string>(), menu, "updateAppearance").gameObject;
         }
 
         private static GameObject Check(GameObject parent, string name, string label, bool isOn, CharacterCreationMenuManager menu)
