@@ -88,7 +88,7 @@ public class BattleTests
                 Assert.Contains("BattleScene/PlayZone/Cell(Clone)[33]: cellule 3,5 départ équipe 2 couleur FF3333", screen);
                 Assert.DoesNotContain(screen, l => l.StartsWith("Canvas/Menu") || l.StartsWith("Canvas/LoadingScreen"));
                 Assert.True(server.HasRequested("GET /maps/1"));
-                Assert.Contains(alice.Log, l => l.Contains("Loading progress = 100 %"));
+                alice.WaitForLog("Loading progress = 100 %");
             }
         }
     }

@@ -66,6 +66,17 @@ public sealed class Player : IDisposable
     /// <summary>The log lines the game wrote so far.</summary>
     public List<string> Log { get { lock (errors) return errors.ToList(); } }
 
+    /// <summary>Waits until the game has logged a line containing the text (its log arrives on its own).</summary>
+    public void WaitForLog(string text)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!Log.Any(l => l.Contains(text)))
+        {
+            if (clock.Elapsed > TimeSpan.FromSeconds(20)) throw new Xunit.Sdk.XunitException("never logged: " + text);
+            Do("wait 0.1");
+        }
+    }
+
     /// <summary>Runs a command; its printed lines, and "ok" or the error it answered.</summary>
     public List<string> Do(string command)
     {

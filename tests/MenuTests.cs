@@ -48,8 +48,8 @@ public class MenuTests
 
                 alice.Click("Canvas/Menu/Home/Subscribe");
                 alice.Click("Canvas/Menu/Home/Support");
-                Assert.Contains("[log] OpenURL https://subscribe.game.example", alice.Log);
-                Assert.Contains("[log] OpenURL https://website.game.example/forums/", alice.Log);
+                alice.WaitForLog("[log] OpenURL https://subscribe.game.example");
+                alice.WaitForLog("[log] OpenURL https://website.game.example/forums/");
             }
             using (Player carol = new Player(server).Download().Login("carol", "carol-pass"))
             {
