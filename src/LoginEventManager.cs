@@ -1297,16 +1297,8 @@ public class LoginEventManager : MonoBehaviour
         if (this.hasSubscribe)
         {
             this.hasSubscribe = false;
-            Text textToUpdate = null;
-            if (this.dungeonMessageBox != null)
-            {
-                Transform contentTextTransform = this.dungeonMessageBox.transform.Find("Content Group/Text");
-                if (contentTextTransform != null)
-                {
-                    textToUpdate = contentTextTransform.GetComponent<Text>();
-                }
-            }
-            StartCoroutine(connectToGameServerAsync(url, port, textToUpdate));
+            // The battle connection's progress goes to the box the subscription uses (PvP or dungeon).
+            StartCoroutine(connectToGameServerAsync(url, port, this.matchmakingTextToUpdate));
         }
         this.MatchmakingNetworkManager.SetActive(false);
         this.cachedMatchmakingMessage = null;

@@ -85,10 +85,12 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
         {
             if (isConnected)
             {
+                // Cleared first: the receive callback that the shutdown wakes finds the connection
+                // already down and closes nothing twice.
+                isConnected = false;
                 client.Shutdown(SocketShutdown.Both);
                 client.Close();
                 clientState = null;
-                isConnected = false;
             }
         }
     }
@@ -205,7 +207,7 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
                 // builder.
                 client.BeginReceive(clientState.buffer, 0, 256, 0, new AsyncCallback(ReceiveCallback), clientState);
             }
-            else
+            else if (client == this.client)
             {
                 Debug.Log("Receive - Connection lost ...");
                 Disconnect();
@@ -216,6 +218,9 @@ public class TcpClient : MonoBehaviour, IStatusCheckable
         {
             Debug.Log(e.ToString());
             Debug.Log("Receive - Connection probably lost ...");
+            // A late callback of a socket closed before the current one was opened (the client
+            // disabled and enabled again) leaves the current connection alone, here as above.
+            if (((StateObject)ar.AsyncState).workSocket != this.client) return;
             Disconnect();
             isConnected = false;
         }

@@ -109,6 +109,7 @@ namespace GameServer
                 case "GET spells":
                 case "GET heroes":
                 case "GET mobs":
+                case "GET dungeons":
                     return DataFile(parts[0] + ".json");
                 case "POST authenticate":
                     return Authenticate(JObject.Parse(body));

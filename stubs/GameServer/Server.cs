@@ -42,6 +42,7 @@ namespace GameServer
         public readonly Store Store;
         private HttpApi http;
         private ChatServer chat;
+        private MatchmakingServer matchmaking;
         private BattleServer battles;
 
         public BattleServer Battles { get { return battles; } }
@@ -49,6 +50,8 @@ namespace GameServer
         public HttpApi Http { get { return http; } }
 
         public ChatServer Chat { get { return chat; } }
+
+        public MatchmakingServer Matchmaking { get { return matchmaking; } }
 
         public Server(ServerOptions options)
         {
@@ -60,7 +63,7 @@ namespace GameServer
 
         public int ChatPort { get { return chat.Port; } }
 
-        public int MatchmakingPort { get { return 0; } }
+        public int MatchmakingPort { get { return matchmaking.Port; } }
 
         public int BattlePort { get { return Options.BattlePort; } }
 
@@ -68,6 +71,7 @@ namespace GameServer
         {
             http = new HttpApi(this, Options.HttpPort);
             chat = new ChatServer(this, Options.ChatPort);
+            matchmaking = new MatchmakingServer(this, Options.MatchmakingPort);
             battles = new BattleServer(this);
         }
 
@@ -95,6 +99,7 @@ namespace GameServer
         {
             http?.Dispose();
             chat?.Dispose();
+            matchmaking?.Dispose();
             battles?.Dispose();
         }
     }
