@@ -114,6 +114,7 @@ namespace GameServer
                 case "GET spells":
                 case "GET heroes":
                 case "GET mobs":
+                case "GET dungeons":
                     return DataFile(parts[0] + ".json");
                 case "GET maps":
                     return parts.Length == 2 && int.TryParse(parts[1], out int map) ? DataFile("maps/" + map + ".json") : null;
