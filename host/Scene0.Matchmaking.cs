@@ -10,9 +10,6 @@ namespace Host
         {
             // A (re)connection to matchmaking sends the waiting subscription again.
             Kit.On(matchmakingClient.onConnectedEvent, lem, "onMatchmakingReconnection");
-            MenuButton(lem.HomeSubScreen, "Play", "Jouer", "onPlayButtonClicked");
-            MenuButton(lem.PlaySubScreen, "Pvp", "JcJ", "onPlayPvpButtonClicked");
-            MenuButton(lem.PlaySubScreen, "Dungeon", "Donjons", "onPlayDungeonButtonClicked");
 
             GameObject pvp = lem.PlayPvpSubScreen;
             PvpWindowManager pvpWindow = Kit.Add<PvpWindowManager>(pvp);
@@ -59,12 +56,6 @@ namespace Host
             Button cancel = Kit.Button(box, "Cancel", "Annuler", lem, "onCancelSubscriptionToMatchmaking");
             Kit.On(cancel.onClick, box, "SetActive", false);
             return box;
-        }
-
-        /// <summary>A menu button that opens a window, where the menu has none of that name.</summary>
-        private void MenuButton(GameObject screen, string name, string label, string method)
-        {
-            if (screen.transform.Find(name) == null) Kit.Button(screen, name, label, lem, method);
         }
     }
 }
