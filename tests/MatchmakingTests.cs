@@ -25,7 +25,7 @@ public class MatchmakingTests
     /// <summary>The battle client reached the lobby: the box says so, unless the lobby already opened the hero choice.</summary>
     private static void WaitForBattle(Player player, string box)
     {
-        Until(() => player.Show().Any(l => l == box + "\"Connexion au serveur effectuée, synchronisation du combat en attente ...\"" || l.StartsWith("Canvas/CharacterChoice")));
+        Until(() => player.Show().Any(l => l == box + "\"Connexion au serveur effectuée, synchronisation du combat en attente ...\"" || l.StartsWith("Canvas/Menu/CharacterChoice")));
     }
 
     [Fact]
@@ -74,10 +74,10 @@ public class MatchmakingTests
             Until(() => lobby.Find("Alice") != null && lobby.Find("Bob") != null);
             Assert.Null(queue.Queued("Alice"));
 
-            // A player a running lobby expects gets CF, and its text.
-            server.Server.Battles.Create(new List<LobbyPlayer> { new LobbyPlayer { Pseudo = "Carol", Team = 1 } }, 0);
+            // A player a running lobby expects (one made after she logged in) gets CF, and its text.
             carol.Download().Login("carol", "carol-pass");
             carol.Click("Canvas/Menu/Home/Play");
+            server.Server.Battles.Create(new List<LobbyPlayer> { new LobbyPlayer { Pseudo = "Carol", Team = 1 } }, 0);
             carol.Click("Canvas/Menu/Play/Pvp");
             carol.WaitFor(Box + "\"Connexion au serveur de matchmaking impossible, vous êtes déjà associé à un combat en cours !\"");
             Assert.Null(queue.Queued("Carol"));
