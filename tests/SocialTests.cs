@@ -16,6 +16,8 @@ public class SocialTests
     {
         Player p = new Player(server).Download().Login(user, user + "-pass");
         p.WaitFor("Canvas/Menu/Header/ChatStatus: \"OK\"");
+        string pseudo = char.ToUpper(user[0]) + user.Substring(1);
+        for (int i = 0; i < 200 && server.Server.Chat.Find(pseudo) == null; i++) p.Do("wait 0.1");
         p.Click("Canvas/Menu/FriendsButton");
         return p;
     }
@@ -156,6 +158,7 @@ public class SocialTests
 
                 bob.Click("Canvas/Menu/Home/Play");
                 Invite(alice, 0, "InviteGroup");
+                bob.WaitFor(Popup + "Alice vous invite");
                 Invite(carol, 1, "InviteGroup");
                 Answer(carol, "Le contact invité n'est pas disponible ...");
                 Answer(bob, "Alice vous invite à rejoindre son groupe ...", "Cancel");
