@@ -15,8 +15,9 @@ namespace Host
 {
     /// <summary>
     /// The player's commands, one a line: click PATH, type PATH TEXT, key KEY, mouse X Y [BUTTON],
-    /// cell X Y, hover [PATH], wait SECONDS, show, scene N, quit. Each answers "ok" or "error ...",
-    /// after what it prints. PATH is an object's path in the scene, as show prints it.
+    /// cell X Y [BUTTON], wheel DELTA, drag X1 Y1 X2 Y2, hover [PATH], wait SECONDS, show, scene N,
+    /// quit. Each answers "ok" or "error ...", after what it prints. PATH is an object's path in the
+    /// scene, as show prints it.
     /// </summary>
     public partial class Commands
     {
@@ -112,7 +113,21 @@ namespace Host
                 case "mouse":
                     return Mouse(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture), args.Length > 2 ? int.Parse(args[2]) : -1);
                 case "cell":
-                    return Cell(int.Parse(args[0]), int.Parse(args[1]));
+                    return Cell(int.Parse(args[0]), int.Parse(args[1]), args.Length > 2 ? int.Parse(args[2]) : 0);
+                case "wheel":
+                    InputState.Axes["Mouse ScrollWheel"] = float.Parse(args[0], CultureInfo.InvariantCulture);
+                    Frame();
+                    return null;
+                case "drag":
+                    float[] p = args.Take(4).Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+                    Mouse(p[0], p[1], -1);
+                    InputState.PressButton(0);
+                    Frame();
+                    InputState.MousePosition = new Vector3(p[2], p[3], 0);
+                    Frame();
+                    InputState.ReleaseButton(0);
+                    Frame();
+                    return null;
                 case "scene":
                     UnityEngine.SceneManagement.SceneManager.LoadScene(int.Parse(args[0]));
                     Frame();
@@ -137,8 +152,8 @@ namespace Host
             return null;
         }
 
-        /// <summary>Points at battle cell (x, y) through the main camera and clicks it.</summary>
-        private string Cell(int x, int y)
+        /// <summary>Points at battle cell (x, y) through the main camera and clicks it with the button (-1: points only).</summary>
+        private string Cell(int x, int y, int button)
         {
             Camera camera = Camera.main;
             if (camera == null) return "no camera";
@@ -146,7 +161,7 @@ namespace Host
                 && Mathf.RoundToInt(g.transform.position.x) == x && Mathf.RoundToInt(g.transform.position.z) == y);
             if (cell == null) return "no cell " + x + " " + y;
             Vector3 screen = camera.WorldToScreenPoint(cell.transform.position);
-            return Mouse(screen.x, screen.y, 0);
+            return Mouse(screen.x, screen.y, button);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using DuloGames.UI;
 using StandIn;
 using TMPro;
@@ -57,14 +59,17 @@ namespace Host
             map.DecorationObject = Kit.Obj("Decorations", scene);
             map.CharactersObject = Kit.Obj("Characters", scene);
             map.directionalLight = Kit.Add<Light>("Light", scene);
-            // The camera looks down on its target, which MapLoader puts at the map's centre.
+            // The camera looks down on its target, which MapLoader puts at the map's centre, from
+            // a rig; spells shake it about the rig and move the target.
             CameraAutoTarget target = map.autoTarget = Kit.Add<CameraAutoTarget>("CameraTarget", scene);
             target.playZoneParent = map.PlayZoneObject;
-            Camera camera = Kit.Add<Camera>("Camera", target.gameObject);
+            GameObject rig = Kit.Obj("Rig", target.gameObject);
+            rig.transform.localPosition = new Vector3(-10, 10, -10);
+            rig.transform.localEulerAngles = new Vector3(35.26f, 45, 0);
+            Camera camera = Kit.Add<Camera>("Camera", rig);
             camera.tag = "MainCamera";
             camera.orthographic = true;
-            camera.transform.localPosition = new Vector3(-10, 10, -10);
-            camera.transform.localEulerAngles = new Vector3(35.26f, 45, 0);
+            camera.gameObject.AddComponent<CameraShaking>().cameraTarget = target.gameObject;
             lem.cellOverlayPrefab = Kit.Prefab("Cell", cell =>
             {
                 cell.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Cell" };
@@ -123,14 +128,22 @@ namespace Host
             {
                 SpellSlotManager slot = Kit.Add<SpellSlotManager>("Spell", bar.gameObject);
                 slot.gameObject.AddComponent<UISpellSlot>();
+                Kit.On(slot.gameObject.AddComponent<Button>().onClick, bar, "spellSelected", i);
                 slot.cooldown = Kit.Obj("Cooldown", slot.gameObject, false);
+                slot.cooldown.AddComponent<Image>().sprite = new Sprite { name = "recharge" };
                 slot.text = Kit.Label(slot.gameObject, "Turns");
                 slot.image = Kit.Add<Image>("Icon", slot.gameObject, false);
                 bar.slots.Add(slot);
             }
             elements.actionBarSlotsManager = bar;
-            elements.spellInfo = Kit.Obj("SpellInfo", ui, false);
-            elements.endOfBattleScreen = Kit.Add<ResultScreenManager>("EndOfBattle", ui, false);
+            SpellInfo spellInfo = Kit.Add<SpellInfo>("SpellInfo", ui, false);
+            spellInfo.image = Kit.Add<Image>("Icon", spellInfo.gameObject);
+            spellInfo.Name = Kit.Tmp(spellInfo.gameObject, "Name");
+            spellInfo.ShortDetail = Kit.Tmp(spellInfo.gameObject, "Detail");
+            spellInfo.Description = Kit.Tmp(spellInfo.gameObject, "Description");
+            Kit.Button(spellInfo.gameObject, "Close", "X", spellInfo, "close");
+            elements.spellInfo = spellInfo.gameObject;
+            BuildBattleHud(ui, elements);
 
             lem.BattlePlayerStatusContentGO = Kit.Obj("Players", ui);
             lem.BattlePlayerStatusEntryPrefab = Kit.Prefab("Player", entry =>
@@ -139,6 +152,137 @@ namespace Host
                 status.nameText = Kit.Label(entry, "Name");
                 status.team1Color = Team1Color;
                 status.team2Color = Team2Color;
+            });
+        }
+
+        /// <summary>
+        /// The battle's play: the turn banner, the timer bar, the timeline, the character detail
+        /// panel, the tackle cost at the pointer, the controlled hero's life, mana and PM, the end of
+        /// battle screen; the spells' animations and the map's music and ambience that the bundles'
+        /// prefabs refer to.
+        /// </summary>
+        private void BuildBattleHud(GameObject ui, BattleUIElements elements)
+        {
+            NotifBattle notif = Kit.Add<NotifBattle>("TurnNotif", ui, false);
+            notif.timeout = 2;
+            notif.text = Kit.Tmp(notif.gameObject, "Text");
+            elements.beginTurnNotif = notif.gameObject;
+
+            UIProgressBar timeBar = Kit.Add<UIProgressBar>("TimeBar", ui);
+            TimeBarFillManager fill = Kit.Add<TimeBarFillManager>(timeBar.gameObject);
+            Kit.Set(fill, "progressBar", timeBar);
+            Kit.Set(fill, "gameEventManager", lem);
+
+            TimelineManager timeline = Kit.Add<TimelineManager>("Timeline", ui);
+            timeline.gameEventManager = lem;
+            Sprite unknown = new Sprite { name = "inconnu" };
+            timeline.timelineEntryPrefab = Kit.Prefab("Entry", entry =>
+            {
+                entry.AddComponent<Toggle>();
+                TimelineHeroEntryManager manager = entry.AddComponent<TimelineHeroEntryManager>();
+                Kit.On(entry.AddComponent<Button>().onClick, manager, "onEntryClicked");
+                manager.avatar = Kit.Add<Image>("Avatar", entry);
+                manager.defaultAvatar = unknown;
+                manager.lifeSlider = Kit.Slider(entry, "Life");
+                manager.manaSlider = Kit.Slider(entry, "Mana");
+                manager.nameText = Kit.Label(entry, "Name");
+            });
+
+            CharacterDetail detail = Kit.Add<CharacterDetail>("CharacterDetail", ui, false);
+            Kit.Set(detail, "allyColor", Team1Color);
+            Kit.Set(detail, "enemyColor", Team2Color);
+            Image background = Kit.Add<Image>("Background", detail.gameObject);
+            background.sprite = new Sprite { name = "fond_detail" };
+            Kit.Set(detail, "backgroundObj", background);
+            detail.TextCharacterDetails = Kit.Tmp(detail.gameObject, "Text");
+            detail.TextEffects = Kit.Tmp(detail.gameObject, "Effects");
+            Button close = Kit.Button(detail.gameObject, "Close", "X", lem, "onCharacterDetailClose");
+            Kit.OnHover(close.gameObject, lem, "onCharacterDetailCloseHover", "onCharacterDetailCloseOver");
+            elements.characterDetailsCloseButtonParticle = Kit.Obj("Particle", close.gameObject, false);
+            elements.characterDetailsCloseButtonParticle.AddComponent<ParticleSystem>();
+            elements.characterDetailsContainer = detail.gameObject;
+
+            TacleInfoManager tacle = Kit.Add<TacleInfoManager>("TacleInfo", ui);
+            tacle.gameEventManager = lem;
+            tacle.manaLostText = Kit.Label(tacle.gameObject, "Mana");
+            tacle.pmLostText = Kit.Label(tacle.gameObject, "Pm");
+
+            UserInfoManager userInfo = Kit.Add<UserInfoManager>("UserInfo", ui);
+            userInfo.gameEventManager = lem;
+            userInfo.characterNameText = Kit.Tmp(userInfo.gameObject, "Name");
+            userInfo.lifeSlider = Kit.Slider(userInfo.gameObject, "Life");
+            userInfo.lifeText = Kit.Label(userInfo.gameObject, "LifeText");
+            userInfo.manaSlider = Kit.Slider(userInfo.gameObject, "Mana");
+            userInfo.manaText = Kit.Label(userInfo.gameObject, "ManaText");
+            userInfo.pmText = Kit.Tmp(userInfo.gameObject, "Pm");
+
+            ResultScreenManager end = Kit.Add<ResultScreenManager>("EndOfBattle", ui, false);
+            GameObject e = end.gameObject;
+            end.titleBGHanOuais = Kit.Add<Image>("TitleBackground", e);
+            end.titleBGHanOuais.sprite = new Sprite { name = "bandeau" };
+            end.titleHanOuais = Kit.Tmp(e, "Title");
+            end.victoryColor = new Color(1, 0.8f, 0.2f);
+            end.defeatColor = new Color(0.4f, 0.4f, 0.4f);
+            end.starGO = Kit.Obj("Star", e);
+            end.starGO.AddComponent<Image>().sprite = new Sprite { name = "etoile" };
+            end.decedeMoiGO = Kit.Obj("Defeat", e);
+            end.decedeMoiGO.AddComponent<Image>().sprite = new Sprite { name = "tombe" };
+            end.battleDurationText = Kit.Tmp(e, "Duration");
+            end.xpReward = Reward<XPRewardManager>(e, "Xp");
+            end.goldReward = Reward<RewardManager>(e, "Gold");
+            end.gemReward = Reward<RewardManager>(e, "Gems");
+            end.saveFailedMessage = Kit.Obj("SaveFailed", e);
+            Kit.Label(end.saveFailedMessage, "Text", "La sauvegarde du combat a échoué.");
+            end.winnerMusic = new AudioClip { name = "Victoire" };
+            end.loserMusic = new AudioClip { name = "Défaite" };
+            Kit.Button(e, "Return", "Retour au menu", lem, "onEndBattleReturnToMenuButtonClicked");
+            elements.endOfBattleScreen = end;
+
+            // What the bundles' prefabs hold that a bundle line can't: each character's spell
+            // animations (in the order of its spells), its damage animation's state, the map's music
+            // and ambience clips.
+            Assets.Finishers[typeof(ClassesSpells)] = c => ((ClassesSpells)c).spells = SpellAnimations[c.gameObject.name].Select(spell => new ClassesSpellModel { animationPrefab = SpellAnimation(spell) }).ToList();
+            Assets.Finishers[typeof(AnimationNameMapping)] = c => ((AnimationNameMapping)c).TakeDamageStr = "TakeDamage";
+            Assets.Finishers[typeof(MapMusicAsset)] = c => ((MapMusicAsset)c).toPlay = new AudioClip { name = "Plaine" };
+            Assets.Finishers[typeof(BackgroundSoundEffectAsset)] = c =>
+            {
+                ((BackgroundSoundEffectAsset)c).toPlay = new AudioClip { name = "Vent" };
+                ((BackgroundSoundEffectAsset)c).volume = 0.5f;
+            };
+        }
+
+        private static readonly Dictionary<string, string[]> SpellAnimations = new Dictionary<string, string[]>
+        {
+            { "Guerrier", new[] { "frappe", "cri" } }, { "Mage", new[] { "feu", "soin" } }, { "Bouftou", new[] { "morsure" } },
+        };
+
+        private static T Reward<T>(GameObject parent, string name) where T : RewardManager
+        {
+            T reward = Kit.Add<T>(name, parent);
+            reward.quantityText = Kit.Tmp(reward.gameObject, "Quantity");
+            return reward;
+        }
+
+        /// <summary>
+        /// A spell's animation: its sound, the caster's trigger, the damage animation of the hit,
+        /// an impact on the cell, a short shake, and the camera closing on the caster then back.
+        /// </summary>
+        private static GameObject SpellAnimation(string spell)
+        {
+            GameObject impact = Kit.Prefab("Impact", go => go.AddComponent<ParticleSystem>());
+            return Kit.Prefab(spell, go =>
+            {
+                TestAnimation animation = go.AddComponent<TestAnimation>();
+                animation.TotalDuration = 1;
+                animation.sounds.Add(new AnimationSound { soundToPlay = new AudioClip { name = spell } });
+                animation.sourceAnimations.Add(new SourceAnimation { animationType = AnimationTypeEnum.TRIGGER, triggerName = "Attack" });
+                animation.targetAnimations.Add(new TargetAnimation { startTime = 0.4f, animationType = AnimationTypeEnum.TAKE_DAMAGE, targets = new List<AnimatedEntity>() });
+                AnimationModel onCell = new AnimationModel { startTime = 0.4f, targetType = AnimationModel.TargetType.CELL_TARGETTED };
+                onCell.prefabsToSpawn.Add(new AnimationEntity { prefabToSpawn = impact });
+                animation.animations.Add(onCell);
+                animation.shakes.Add(new CameraShakeAnimation { startTime = 0.4f, duration = 0.2f, magnitude = 0.1f });
+                animation.camerasStatic.Add(new CameraMovingAnimation { destCoordOffset = new Vector3(0, 3, 0) });
+                animation.camerasStatic.Add(new CameraMovingAnimation { startTime = 0.8f, initCamera = true });
             });
         }
     }

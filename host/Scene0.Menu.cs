@@ -56,7 +56,7 @@ namespace Host
             BuildSettings();
         }
 
-        /// <summary>The user header: pseudo and rank, badge, xp, money, chat status, the controlled hero in a battle, the settings button.</summary>
+        /// <summary>The user header: pseudo and rank, badge, xp, money, chat status, the settings button.</summary>
         private void BuildHeader()
         {
             GameObject header = Kit.Obj("Header", lem.menuScreen);
@@ -85,17 +85,6 @@ namespace Host
             GemSync money = Kit.Add<GemSync>(header);
             money.goldText = Kit.Tmp(header, "Gold");
             money.gemText = Kit.Tmp(header, "Gems");
-
-            // The controlled hero's life, mana, PM and name. Left off: in the menu its getBattleData() would make
-            // the empty battle model that LoginEventManager.Update then ticks, and the menu is hidden in a battle.
-            UserInfoManager userInfo = Kit.Add<UserInfoManager>("UserInfo", header, false);
-            userInfo.gameEventManager = lem;
-            userInfo.characterNameText = Kit.Tmp(userInfo.gameObject, "Name");
-            userInfo.lifeSlider = Kit.Slider(userInfo.gameObject, "Life");
-            userInfo.lifeText = Kit.Label(userInfo.gameObject, "LifeText");
-            userInfo.manaSlider = Kit.Slider(userInfo.gameObject, "Mana");
-            userInfo.manaText = Kit.Label(userInfo.gameObject, "ManaText");
-            userInfo.pmText = Kit.Tmp(userInfo.gameObject, "Pm");
 
             // The settings button: particles while hovered, and click particles that each click turns on or off.
             Button settingsButton = Kit.Button(header, "SettingsButton", "Paramètres", lem, "onSettingButtonClick");

@@ -53,6 +53,12 @@ namespace Host
             c => c is CellColorationManager m ? "cellule " + Cell(m.transform) + (m.isAccessible != ModelGridObject.IsAccessibleEnum.yes ? " non accessible" : "")
                 + (m.teamFight > 0 ? " départ équipe " + m.teamFight : "") + Colour(m.GetComponent<Renderer>().sharedMaterial.color) : null,
             c => c is AnimatedEntity e ? "personnage en " + Cell(e.transform) : null,
+            // The battle: spells on the action bar, the timer bar, floating numbers, spell sounds, the zoom.
+            c => c is DuloGames.UI.UISpellSlot s && s.GetSpellInfo() != null ? "sort " + s.GetSpellInfo().Name : null,
+            c => c is DuloGames.UI.UIProgressBar b ? "barre " + Num(b.fillAmount) : null,
+            c => c is DamageNumbersPro.DamageNumber d ? "nombre " + d.GetText() : null,
+            c => c is AudioSource a && a.oneShots.Count > 0 ? "sons joués " + string.Join(",", a.oneShots.Select(o => o.name)) : null,
+            c => c is Camera k && k.orthographic ? "zoom " + Num(k.orthographicSize) : null,
         };
 
         /// <summary>The scripts whose object shows its position, rotation and scale (when not 1).</summary>
@@ -60,7 +66,7 @@ namespace Host
         {
             typeof(TestAnimation), typeof(TestMove), typeof(PlayerController), typeof(PlaceGridObject), typeof(PlaceDecorationObject), typeof(Rotate360),
             typeof(WindSimulation), typeof(RotateCamera), typeof(EmptyTile), typeof(RemoveAfterDelay), typeof(Effect11Script), typeof(BreakPrefabConnection),
-            typeof(DependantObjectsManager), typeof(CameraAutoDisable),
+            typeof(DependantObjectsManager), typeof(CameraAutoDisable), typeof(CameraAutoTarget),
         };
 
         public static string Vec(Vector3 v) { return "(" + Num(Round(v.x)) + ", " + Num(Round(v.y)) + ", " + Num(Round(v.z)) + ")"; }

@@ -33,8 +33,8 @@ public class ActionBarSpellSlots : MonoBehaviour
                 foreach (ModelSpell modelSpell in spellModels)
                 {
                     bool canLaunch = gameEventManager.getBattleData()
-                        .getConditionManager().canLaunchOnTarget(
-                            currentlyControlledEntity, modelSpell, null);
+                        .getConditionManager().hasPrerequisiteToLaunch(
+                            currentlyControlledEntity, modelSpell);
 
                     int intervalCooldown = gameEventManager
                         .getBattleData()
@@ -71,8 +71,8 @@ public class ActionBarSpellSlots : MonoBehaviour
                     }
 
                     if (!gameEventManager.getBattleData()
-                                .getConditionManager().canLaunchOnTarget(
-                                    modelEntity, modelSpell, null))
+                                .getConditionManager().hasPrerequisiteToLaunch(
+                                    modelEntity, modelSpell))
                     {
                         spellIndex = -1;
                     }

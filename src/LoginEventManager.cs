@@ -526,6 +526,7 @@ public class LoginEventManager : MonoBehaviour, GroupEventListener
     public void resetBattle()
     {
         this.battleNetworkManager.SetActive(false);
+        AnimationManager.getInstance().clear();
         clearBattleScene();
     }
 
@@ -564,6 +565,7 @@ public class LoginEventManager : MonoBehaviour, GroupEventListener
             objectsToDestroy.ForEach(x => Destroy(x));
 
             this.MenuCamera.SetActive(true);
+            this.MenuBackgroundObjects.SetActive(true);
             this.menuScreen.SetActive(true);
             this.menuSkybox.applySkybox();
             this.menuLightConfiguration.applyConfiguration();

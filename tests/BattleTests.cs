@@ -11,20 +11,20 @@ public class BattleTests
     private const string Ally = Choice + "Allies/Row(Clone)";
     private const string Enemy = Choice + "Ennemies/Row(Clone)";
     private const string Heroes = Choice + "Heroes/HeroSlot(Clone)";
-    private const string Ui = "BattleScene/BattleCanvas/";
+    internal const string Ui = "BattleScene/BattleCanvas/";
 
-    private static Lobby Lobby(TestServer server, int dungeonId, params LobbyPlayer[] players)
+    internal static Lobby Lobby(TestServer server, int dungeonId, params LobbyPlayer[] players)
     {
         return server.Server.Battles.Create(players.ToList(), dungeonId);
     }
 
-    private static LobbyPlayer P(string pseudo, int team, int heroes = 1)
+    internal static LobbyPlayer P(string pseudo, int team, int heroes = 1)
     {
         return new LobbyPlayer { Pseudo = pseudo, Team = team, HeroCount = heroes };
     }
 
     /// <summary>Picks the heroes (by their place in the hero list) in the player's slots, then locks.</summary>
-    private static void Draft(Player player, params int[] heroes)
+    internal static void Draft(Player player, params int[] heroes)
     {
         player.WaitFor(Ally + "/Slots/Slot(Clone)");
         for (int slot = 0; slot < heroes.Length; slot++)

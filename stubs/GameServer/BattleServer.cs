@@ -20,8 +20,14 @@ namespace GameServer
     /// Once all have locked, the map (BM, of the dungeon's first room, else the first PvP map),
     /// one entity per picked hero on its team's start cells and the dungeon's mobs (team 2) in
     /// ES, then BP, BT, BN; EP and PR answered to the lobby. Once all are ready, BF and the first
-    /// turn (bo, bt). A player who connects again gets the current phase again. dungeonId is 0
-    /// for PvP.
+    /// turn (bo, bt). In the battle the player of the entity whose turn it is moves it (bm, echoed
+    /// with the PM used), casts (bs, echoed without the turn number) and ends its turn (bt): the
+    /// turn goes to the next living entity of the timeline, with BN at each new round. The lobby
+    /// doesn't play the mobs (what a real server's AI decides isn't rebuilt): a mob's turn is
+    /// announced with its bt and passed on at once. What only a real server decides comes from the
+    /// operator console (Tell); the lobby keeps the deaths, moves and summons it tells for the turns
+    /// and for a player who comes back, and a player told the end (be) is no longer sent back to
+    /// it. A player who connects again gets the current phase again. dungeonId is 0 for PvP.
     /// </summary>
     public class Lobby : LineServer
     {
@@ -29,7 +35,7 @@ namespace GameServer
 
         private class Entity
         {
-            public int Id, Class, Team, X, Y;
+            public int Id, Class, Team, X, Y, Parent = -1;
             public bool Mob;
             public string Pseudo;
         }
@@ -47,6 +53,9 @@ namespace GameServer
         private readonly List<Entity> entities = new List<Entity>();
         private readonly List<int[]> startCells = new List<int[]>();
         private List<int> timeline;
+        private int turn, round = 1;
+        private readonly HashSet<int> dead = new HashSet<int>();
+        private readonly HashSet<string> ended = new HashSet<string>();
         private int mapId;
         private DateTime placementStart;
 
@@ -58,6 +67,9 @@ namespace GameServer
         }
 
         public bool Expects(string pseudo) { return Players.Any(p => p.Pseudo == pseudo); }
+
+        /// <summary>True once the player has been told the battle's end.</summary>
+        public bool Ended(string pseudo) { lock (gate) return ended.Contains(pseudo); }
 
         /// <summary>Stops the lobby: its port closes and its players are let go.</summary>
         public void Stop()
@@ -120,7 +132,11 @@ namespace GameServer
                 int left = Math.Max(0, 45 - (int)(DateTime.UtcNow - placementStart).TotalSeconds);
                 lines.AddRange(new[] { "BP", "BT" + left + ";30", "BN1", "RS" + string.Join(";", Players.Select(p => p.Pseudo + "," + (ready.Contains(p.Pseudo) ? 1 : 0))) });
             }
-            else lines.AddRange(new[] { "BF", "BN1", "bo" + string.Join(";", timeline), "bt" + timeline[0] + ";30" });
+            else
+            {
+                lines.AddRange(dead.Select(d => "bd" + d));
+                lines.AddRange(new[] { "BF", "BN" + round, "bo" + string.Join(";", timeline), "bt" + timeline[turn] + ";30" });
+            }
             return lines;
         }
 
@@ -131,7 +147,7 @@ namespace GameServer
 
         private string EntitiesLine()
         {
-            return "ES" + string.Join(";", entities.Select(e => e.Id + "," + (e.Mob ? 1 : 0) + "," + e.Class + "," + e.Team + "," + e.X + "," + e.Y + ",-1" + (e.Mob ? "" : "," + e.Pseudo)));
+            return "ES" + string.Join(";", entities.Select(e => e.Id + "," + (e.Mob ? 1 : 0) + "," + e.Class + "," + e.Team + "," + e.X + "," + e.Y + "," + e.Parent + (e.Mob ? "" : "," + e.Pseudo)));
         }
 
         protected override void OnLine(Connection c, string line)
@@ -144,7 +160,67 @@ namespace GameServer
                 else if (phase == Phase.Draft && line == "HL") Lock(c.Pseudo);
                 else if (phase == Phase.Placement && line.StartsWith("EP")) Place(c.Pseudo, int.Parse(f[0]), int.Parse(f[1]), int.Parse(f[2]));
                 else if (phase == Phase.Placement && line.StartsWith("PR")) Ready(c.Pseudo, f[0] == "1");
+                else if (phase == Phase.Battle && (line.StartsWith("bm") || line.StartsWith("bs") || line.StartsWith("bt"))) Play(c.Pseudo, line.Substring(0, 2), f);
             }
+        }
+
+        /// <summary>A move, a cast or the end of the turn, by the player of the entity whose turn it is.</summary>
+        private void Play(string pseudo, string kind, string[] f)
+        {
+            Entity e = entities.FirstOrDefault(n => n.Id == int.Parse(f[0]));
+            if (e == null || e.Id != timeline[turn] || e.Pseudo != pseudo) return;
+            if (kind == "bm" && f.Length > 3)
+            {
+                // The path starts on the entity's cell.
+                string[] path = f.Skip(2).ToArray(), last = path[path.Length - 1].Split(',');
+                e.X = int.Parse(last[0]);
+                e.Y = int.Parse(last[1]);
+                Broadcast("bm" + e.Id + ";" + (path.Length - 1) + ";" + string.Join(";", path), null);
+            }
+            else if (kind == "bs") Broadcast("bs" + e.Id + ";" + f[2] + ";" + f[3] + ";" + f[4], null);
+            else if (kind == "bt") PassTurn();
+        }
+
+        /// <summary>The turn goes to the next living entity; a mob's turn is passed on as soon as it is given.</summary>
+        private void PassTurn()
+        {
+            for (int i = 0; i < timeline.Count; i++)
+            {
+                if (++turn == timeline.Count)
+                {
+                    turn = 0;
+                    Broadcast("BN" + ++round, null);
+                }
+                Entity next = entities.First(n => n.Id == timeline[turn]);
+                if (dead.Contains(next.Id)) continue;
+                Broadcast("bt" + next.Id + ";30", null);
+                if (!next.Mob) return;
+            }
+        }
+
+        /// <summary>
+        /// The operator console's line to a player. The lobby keeps what it tells: a death (bd), a
+        /// teleport (bp), a summon (Es) and the battle's end for that player (be).
+        /// </summary>
+        public bool Tell(string pseudo, string line)
+        {
+            string[] f = line.Length > 2 ? line.Substring(2).Split(';', ',') : new string[0];
+            int[] n = f.Select(v => int.TryParse(v, out int i) ? i : 0).ToArray();
+            lock (gate)
+            {
+                if (line.StartsWith("bd") && n.Length > 0) dead.Add(n[0]);
+                else if (line.StartsWith("be")) ended.Add(pseudo);
+                else if (line.StartsWith("bp") && n.Length > 2 && entities.FirstOrDefault(e => e.Id == n[0]) is Entity moved)
+                {
+                    moved.X = n[1];
+                    moved.Y = n[2];
+                }
+                else if (line.StartsWith("Es") && n.Length > 5 && !entities.Any(e => e.Id == n[0]))
+                {
+                    entities.Add(new Entity { Id = n[0], Mob = n[1] == 1, Class = n[2], Team = n[3], X = n[4], Y = n[5], Parent = n.Length > 6 ? n[6] : -1, Pseudo = "" });
+                }
+            }
+            return SendTo(pseudo, line);
         }
 
         private void Pick(string pseudo, int slot, int hero)
@@ -256,10 +332,10 @@ namespace GameServer
             }
         }
 
-        /// <summary>The running lobby that expects this player, if any.</summary>
-        public Lobby LobbyOf(string pseudo)
+        /// <summary>The running lobby that expects this player, if any; one whose end it was told only when asked.</summary>
+        public Lobby LobbyOf(string pseudo, bool ended = false)
         {
-            lock (lobbies) return lobbies.LastOrDefault(l => !l.Stopped && l.Expects(pseudo));
+            lock (lobbies) return lobbies.LastOrDefault(l => !l.Stopped && l.Expects(pseudo) && (ended || !l.Ended(pseudo)));
         }
 
         public void Dispose()

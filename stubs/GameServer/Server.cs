@@ -79,8 +79,8 @@ namespace GameServer
         /// </summary>
         public bool Send(string pseudo, string line)
         {
-            Lobby lobby = battles.LobbyOf(pseudo);
-            return lobby != null && lobby.SendTo(pseudo, line) || chat.SendTo(pseudo, line);
+            Lobby lobby = battles.LobbyOf(pseudo, true);
+            return lobby != null && lobby.Tell(pseudo, line) || chat.SendTo(pseudo, line);
         }
 
         public static int FreePort(int wanted)
