@@ -111,11 +111,19 @@ public class StartTests
     }
 
     [Fact]
-    public void ADisconnectionFromTheServerGoesBackToTheLoginScreen()
+    public void ARefusingBattleServerShowsItsTextAndADisconnectionGoesBackToTheLoginScreen()
     {
         using (TestServer server = new TestServer())
         using (Player alice = new Player(server).Download().Login("alice", "alice-pass"))
         {
+            // Matchmaking points her at a lobby that doesn't expect her: it answers CF.
+            alice.Click("Canvas/Menu/Home/Play");
+            alice.Click("Canvas/Menu/Play/Pvp");
+            alice.WaitFor("Canvas/Menu/Pvp/PvpMessageBox/Content Group/Text: \"Match JCJ - En attente d'adversaire ...\"");
+            GameServer.Lobby others = server.Server.Battles.Create(new System.Collections.Generic.List<GameServer.LobbyPlayer> { new GameServer.LobbyPlayer { Pseudo = "Bob", Team = 1 } }, 0);
+            Assert.True(server.Server.Matchmaking.SendTo("Alice", "CS" + others.Id + ";" + others.Port));
+            alice.WaitFor("Canvas/Menu/Pvp/PvpMessageBox/Content Group/Text", "vous n'êtes pas associé à un combat en cours sur ce serveur !");
+
             alice.WaitFor("Canvas/Menu/Header/ChatStatus: \"OK\"");
             Assert.True(server.Server.Send("Alice", "zz"));
             alice.WaitFor("Canvas/LoginScreen/LoginForm/Connect");
