@@ -67,7 +67,7 @@ namespace Host
             rig.transform.localPosition = new Vector3(-10, 10, -10);
             rig.transform.localEulerAngles = new Vector3(35.26f, 45, 0);
             Camera camera = Kit.Add<Camera>("Camera", rig);
-            camera.tag = "MainCamera";
+            camera.gameObject.tag = "MainCamera";
             camera.orthographic = true;
             camera.gameObject.AddComponent<CameraShaking>().cameraTarget = target.gameObject;
             lem.cellOverlayPrefab = Kit.Prefab("Cell", cell =>

@@ -164,7 +164,7 @@ namespace Host
 
         private static GameObject Check(GameObject parent, string name, string label, bool isOn, CharacterCreationMenuManager menu)
         {
-            Toggle toggle = Kit.Toggle(parent, name, null, isOn);
+            Toggle toggle = Kit.Toggle(parent, name, isOn);
             Kit.Label(toggle.gameObject, "Label", label);
             Kit.On(toggle.onValueChanged, menu, "updateAppearance");
             return toggle.gameObject;

@@ -78,7 +78,7 @@ namespace Host
 
         private static string Pose(Transform t)
         {
-            return "position " + Vec(t.position) + " rotation " + Angles(t.eulerAngles) + (t.localScale != Vector3.one ? " échelle " + Vec(t.localScale) : "");
+            return "position " + Vec(t.position) + " rotation " + Angles(t.eulerAngles) + ((t.localScale - Vector3.one).sqrMagnitude >= 1e-10f ? " échelle " + Vec(t.localScale) : "");
         }
 
         private static Vector3 Corner(Func<float, float, float> pick)

@@ -15,8 +15,6 @@ namespace UnityEngine
 {
     public class Sprite : Object { }
 
-    public class Texture : Object { }
-
     public class AudioClip : Object { }
 
     public class TextAsset : Object

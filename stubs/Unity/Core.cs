@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -71,9 +69,9 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name) : this(name, false, null) { }
+        internal GameObject(string name) : this(name, false, null) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false, components) { }
+        internal GameObject(string name, params Type[] components) : this(name, false, components) { }
 
         internal GameObject(string name, bool asset, Type[] components)
         {
@@ -121,11 +119,9 @@ namespace UnityEngine
             if (before != after) Engine.HierarchyActivationChanged(this, after);
         }
 
-        public bool CompareTag(string tagName) { return tag == tagName; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform) && !(transformValue is RectTransform)) return ReplaceTransform();
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -152,7 +148,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components)
             {
@@ -161,18 +157,13 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+        internal T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> found = new List<T>();
             Collect(transformValue, includeInactive, found);
@@ -215,23 +206,13 @@ namespace UnityEngine
 
         public Transform transform { get { return gameObject.transform; } }
 
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-
         public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public bool CompareTag(string tagName) { return gameObject.CompareTag(tagName); }
     }
 
     public class Behaviour : Component
@@ -252,20 +233,12 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
-
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-
-        public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
-
-        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
     }
@@ -298,13 +271,7 @@ namespace UnityEngine
 
         public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
 
-        public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
-
         public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index) { return children[index]; }
-
-        public int GetSiblingIndex() { return parentValue != null ? parentValue.children.IndexOf(this) : 0; }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
@@ -356,7 +323,7 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get
             {
@@ -367,8 +334,8 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return parentValue == null ? m_LocalRotation : parentValue.rotation * m_LocalRotation; }
-            set { m_LocalRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+            get { return parentValue == null ? m_LocalRotation : Quaternion.Multiply(parentValue.rotation, m_LocalRotation); }
+            set { m_LocalRotation = parentValue == null ? value : Quaternion.Multiply(Quaternion.Inverse(parentValue.rotation), value); }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
@@ -379,51 +346,40 @@ namespace UnityEngine
             set { m_LocalPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
         }
 
-        public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+        internal Vector3 TransformPoint(Vector3 p) { return position + Quaternion.Multiply(rotation, Vector3.Scale(lossyScale, p)); }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
-            Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+            Vector3 local = Quaternion.Multiply(Quaternion.Inverse(rotation), p - position);
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        internal Vector3 forward { get { return Quaternion.Multiply(rotation, Vector3.forward); } }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
+        internal Vector3 right { get { return Quaternion.Multiply(rotation, Vector3.right); } }
 
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        internal Vector3 up { get { return Quaternion.Multiply(rotation, Vector3.up); } }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
+        public void Rotate(float xAngle, float yAngle, float zAngle) { m_LocalRotation = Quaternion.Multiply(m_LocalRotation, Quaternion.Euler(xAngle, yAngle, zAngle)); }
 
-        public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
+        public void Rotate(Vector3 axis, float angle) { m_LocalRotation = Quaternion.Multiply(m_LocalRotation, Quaternion.AngleAxis(angle, axis)); }
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
-            position += relativeTo == Space.Self ? rotation * translation : translation;
+            position += relativeTo == Space.Self ? Quaternion.Multiply(rotation, translation) : translation;
         }
 
         public Matrix4x4 localToWorldMatrix { get { return new Matrix4x4 { translation = position, rotation = rotation, scale = lossyScale }; } }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir, Vector3.up);
-        }
     }
 
-    public enum Space { World = 0, Self = 1 }
+    public enum Space { Self = 1 }
 
     public class RectTransform : Transform
     {
         [SerializeField] internal Vector2 m_SizeDelta = new Vector2(100, 100);
-        [SerializeField] internal Vector2 m_AnchoredPosition;
 
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-
-        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 
         public Rect rect { get { return new Rect(-m_SizeDelta.x / 2, -m_SizeDelta.y / 2, m_SizeDelta.x, m_SizeDelta.y); } }
     }

@@ -9,10 +9,10 @@ namespace DamageNumbersPro
     {
         public string prefix = "";
         public string suffix = "";
-        public float number;
-        public float lifetime = 2f;
+        internal float number;
+        internal float lifetime = 2f;
 
-        public string GetText() { return prefix + number + suffix; }
+        internal string GetText() { return prefix + number + suffix; }
 
         public DamageNumber CreateNew(float newNumber, Vector3 newPosition)
         {

@@ -17,7 +17,7 @@ namespace DuloGames.UI
     {
         private UISpellInfo spellInfo;
 
-        public UISpellInfo GetSpellInfo() { return spellInfo; }
+        internal UISpellInfo GetSpellInfo() { return spellInfo; }
 
         public bool Assign(UISpellInfo spellInfo)
         {

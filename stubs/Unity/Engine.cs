@@ -9,6 +9,10 @@ using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
+// The host and the tests play the editor's and the Inspector's part: they see the stand-in's internals.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace StandIn
 {
     public static class Engine
@@ -302,7 +306,7 @@ namespace StandIn
         // ---- the frame ----
 
         /// <summary>Runs one frame of dt seconds: Start, Update, Invoke, coroutines, LateUpdate, OnGUI,
-        /// end-of-frame coroutines, destroys, then a scene load that was asked for.</summary>
+        /// destroys, then a scene load that was asked for.</summary>
         public static void Step(float dt)
         {
             FrameCount++;
@@ -322,7 +326,7 @@ namespace StandIn
                 if (b.started && IsRunning(b)) SendMessage(b, "Update");
             }
             RunInvokes();
-            RunCoroutines(false);
+            RunCoroutines();
             FrameTick?.Invoke(dt);
             foreach (Behaviour b in LiveBehaviours())
             {
@@ -332,7 +336,6 @@ namespace StandIn
             {
                 if (b.started && IsRunning(b)) SendMessage(b, "OnGUI");
             }
-            RunCoroutines(true);
             foreach (var pending in pendingDestroys.Where(p => p.Key <= Time.time).ToList())
             {
                 pendingDestroys.Remove(pending);
@@ -388,34 +391,25 @@ namespace StandIn
             coroutines.Remove(co);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner && c.root == routine).ToList()) StopCoroutine(co);
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine co in coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList()) StopCoroutine(co);
         }
 
-        private static bool Ready(Coroutine co, bool endOfFrame)
+        private static bool Ready(Coroutine co)
         {
             object w = co.waitingOn;
-            if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
             if (w == null) return co.resumeFrame <= FrameCount;
-            if (w is WaitForSeconds s) return Time.time >= co.waitStart + s.seconds;
-            if (w is CustomYieldInstruction c) return !c.keepWaiting;
             if (w is AsyncOperation a) return a.isDone;
             if (w is Coroutine other) return other.done;
             return co.resumeFrame <= FrameCount;
         }
 
-        private static void RunCoroutines(bool endOfFrame)
+        private static void RunCoroutines()
         {
             foreach (Coroutine co in coroutines.ToList())
             {
-                if (co.done || !Ready(co, endOfFrame)) continue;
+                if (co.done || !Ready(co)) continue;
                 Advance(co);
             }
         }
@@ -453,7 +447,6 @@ namespace StandIn
                     continue;
                 }
                 co.waitingOn = y;
-                co.waitStart = Time.time;
                 co.resumeFrame = FrameCount + 1;
                 if (y is Coroutine other && other.done) continue;
                 return;

@@ -9,14 +9,10 @@ using StandIn;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
-    public class PersistentCall
+    internal class PersistentCall
     {
         public Object target;
         public string methodName;
@@ -67,13 +63,9 @@ namespace UnityEngine.Events
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] private readonly List<Delegate> listeners = new List<Delegate>();
 
-        protected void Add(Delegate d) { listeners.Add(d); }
+        internal void Add(Delegate d) { listeners.Add(d); }
 
-        protected void Remove(Delegate d) { listeners.Remove(d); }
-
-        public void RemoveAllListeners() { listeners.Clear(); }
-
-        protected void Raise(params object[] args)
+        internal void Raise(params object[] args)
         {
             foreach (PersistentCall call in m_PersistentCalls.ToList()) call.Call(args);
             foreach (Delegate d in listeners.ToList()) d.DynamicInvoke(args.Length == 0 ? null : args);
@@ -83,10 +75,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) { Add(call); }
-
-        public void RemoveListener(UnityAction call) { Remove(call); }
-
         public void Invoke() { Raise(); }
     }
 
@@ -95,18 +83,12 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-
         public void Invoke(T0 arg0) { Raise(arg0); }
     }
 
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-
         public void Invoke(T0 arg0, T1 arg1) { Raise(arg0, arg1); }
     }
 }

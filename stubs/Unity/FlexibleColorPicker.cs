@@ -16,8 +16,6 @@ public class FlexibleColorPicker : MonoBehaviour
     [SerializeField] private Color color = Color.white;
     private bool updatingField;
 
-    public Color GetColor() { return color; }
-
     public void SetColor(Color newColor)
     {
         if (newColor == color) return;

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Return = 13,
         Escape = 27,
@@ -16,7 +15,7 @@ namespace UnityEngine
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1 }
 
     public struct Touch
     {

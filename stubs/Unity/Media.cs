@@ -16,9 +16,9 @@ namespace UnityEngine
         private int nextEvent;
 
         /// <summary>The triggers set, in order; the bools by name; the state last played.</summary>
-        public readonly List<string> triggers = new List<string>();
-        public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public string playedState;
+        internal readonly List<string> triggers = new List<string>();
+        internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal string playedState;
 
         public bool isInitialized { get { return gameObject != null && gameObject.activeInHierarchy; } }
 
@@ -58,7 +58,7 @@ namespace UnityEngine
         private bool playing;
 
         /// <summary>Every clip PlayOneShot played on this source, in order.</summary>
-        public readonly List<AudioClip> oneShots = new List<AudioClip>();
+        internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 
@@ -66,7 +66,7 @@ namespace UnityEngine
 
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 
-        public bool isPlaying { get { return playing && m_Clip != null && isActiveAndEnabled; } }
+        internal bool isPlaying { get { return playing && m_Clip != null && isActiveAndEnabled; } }
 
         public void Play() { playing = true; }
 
@@ -77,7 +77,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        internal bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }
 
@@ -97,7 +97,7 @@ namespace UnityEngine.Audio
             return true;
         }
 
-        public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+        internal bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
     }
 }
 

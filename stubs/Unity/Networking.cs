@@ -38,7 +38,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -56,8 +56,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
         public Result result { get; private set; } = Result.InProgress;
-
-        public long responseCode { get; private set; }
 
         public string error { get; private set; }
 
@@ -97,7 +95,7 @@ namespace UnityEngine.Networking
                 byte[] fromCache = cachedBytes?.Invoke(null);
                 if (fromCache != null)
                 {
-                    Finish(fromCache, 200, Result.Success, null);
+                    Finish(fromCache, Result.Success, null);
                     return;
                 }
                 using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), url))
@@ -129,24 +127,23 @@ namespace UnityEngine.Networking
                         int code = (int)response.StatusCode;
                         bool ok = code < 400;
                         if (ok) onDownloaded?.Invoke(buffer.ToArray());
-                        Finish(buffer.ToArray(), code, ok ? Result.Success : Result.ProtocolError, ok ? null : "HTTP/1.1 " + code + " " + response.ReasonPhrase);
+                        Finish(buffer.ToArray(), ok ? Result.Success : Result.ProtocolError, ok ? null : "HTTP/1.1 " + code + " " + response.ReasonPhrase);
                     }
                 }
             }
             catch (Exception e)
             {
-                Finish(null, 0, Result.ConnectionError, "Cannot connect to destination host (" + e.Message + ")");
+                Finish(null, Result.ConnectionError, "Cannot connect to destination host (" + e.Message + ")");
             }
         }
 
-        private void Finish(byte[] data, long code, Result r, string err)
+        private void Finish(byte[] data, Result r, string err)
         {
             downloadHandler.bytes = data;
             if (downloadHandler is DownloadHandlerAssetBundle bundleHandler && r == Result.Success)
             {
                 bundleHandler.bundle = AssetBundle.Parse(Path.GetFileName(new Uri(url).AbsolutePath), Encoding.UTF8.GetString(data));
             }
-            responseCode = code;
             error = err;
             result = r;
             progress = 1f;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's runtime services: Time, Debug (to standard error), Application, Screen,
 // PlayerPrefs (a JSON file under persistentDataPath), JsonUtility (fields as Unity serializes them,
-// enums as numbers), Random, ColorUtility, the script attributes, coroutine yield instructions and
+// enums as numbers), Random, ColorUtility, the script attributes, Coroutine, AsyncOperation and
 // SceneManager.
 using System;
 using System.Collections;
@@ -37,16 +37,12 @@ namespace UnityEngine
     {
         private static readonly object gate = new object();
 
-        /// <summary>Set by the host or a test to see log lines; standard error when null.</summary>
-        public static Action<string> Sink;
-
         private static void Write(string level, object message)
         {
             string line = "[" + level + "] " + message;
             lock (gate)
             {
-                if (Sink != null) Sink(line);
-                else Console.Error.WriteLine(line);
+                Console.Error.WriteLine(line);
             }
         }
 
@@ -54,7 +50,7 @@ namespace UnityEngine
 
         public static void LogError(object message) { Write("error", message); }
 
-        public static void LogException(Exception exception) { Write("exception", exception); }
+        internal static void LogException(Exception exception) { Write("exception", exception); }
     }
 
     public static class Application
@@ -80,14 +76,11 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        /// <summary>What OpenURL was last asked to open (the stand-in opens no browser).</summary>
-        public static string lastOpenedURL;
+        internal static event Action quitting;
 
-        public static event Action quitting;
-
+        /// <summary>The stand-in opens no browser: it logs the URL.</summary>
         public static void OpenURL(string url)
         {
-            lastOpenedURL = url;
             Debug.Log("OpenURL " + url);
         }
 
@@ -110,7 +103,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class PlayerPrefs
@@ -275,8 +267,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class ColorUsageAttribute : Attribute
     {
-        public ColorUsageAttribute(bool showAlpha) { }
-
         public ColorUsageAttribute(bool showAlpha, bool hdr) { }
     }
 
@@ -299,69 +289,24 @@ namespace UnityEngine
 
     public abstract class PropertyAttribute : Attribute { }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
-        internal float waitStart;
         internal int resumeFrame;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext() { return keepWaiting; }
-
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public virtual bool isDone { get; internal set; }
-
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
     }
 }
 
@@ -369,8 +314,6 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        public int buildIndex { get; internal set; }
-
         public string name { get; internal set; }
     }
 
@@ -379,7 +322,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene()
         {
             int index = Engine.ActiveSceneIndex;
-            return new Scene { buildIndex = index, name = index < Engine.SceneNames.Count ? Engine.SceneNames[index] : "" };
+            return new Scene { name = index < Engine.SceneNames.Count ? Engine.SceneNames[index] : "" };
         }
 
         public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(sceneBuildIndex); }

@@ -20,7 +20,7 @@ namespace UnityEngine
         {
             get
             {
-                return Engine.FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.CompareTag("MainCamera"));
+                return Engine.FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera");
             }
         }
 
@@ -54,7 +54,7 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 world)
         {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+            Vector3 local = Quaternion.Multiply(Quaternion.Inverse(transform.rotation), world - transform.position);
             float nx, ny;
             if (m_Orthographic)
             {
@@ -81,8 +81,6 @@ namespace UnityEngine
         public Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
-    public class Shader : Object { }
-
     public class Material : Object
     {
         [SerializeField] private List<string> m_ColorNames = new List<string>();
@@ -90,9 +88,9 @@ namespace UnityEngine
         [SerializeField] private List<string> m_FloatNames = new List<string>();
         [SerializeField] private List<float> m_Floats = new List<float>();
 
-        public Material() { }
+        internal Material() { }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
             m_ColorNames.AddRange(source.m_ColorNames);
@@ -114,7 +112,7 @@ namespace UnityEngine
             }
         }
 
-        public float GetFloat(string name)
+        internal float GetFloat(string name)
         {
             int i = m_FloatNames.IndexOf(name);
             return i >= 0 ? m_Floats[i] : 0;
@@ -131,7 +129,7 @@ namespace UnityEngine
             }
         }
 
-        public Color GetColor(string propertyName)
+        internal Color GetColor(string propertyName)
         {
             int i = m_ColorNames.IndexOf(propertyName);
             return i >= 0 ? m_Colors[i] : Color.clear;
@@ -143,7 +141,7 @@ namespace UnityEngine
         public Rendering.IndexFormat indexFormat { get; set; }
 
         /// <summary>The meshes that CombineMeshes merged into this one.</summary>
-        public readonly List<Mesh> parts = new List<Mesh>();
+        internal readonly List<Mesh> parts = new List<Mesh>();
 
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
@@ -161,9 +159,9 @@ namespace UnityEngine
 
     public struct Matrix4x4
     {
-        public Vector3 translation;
-        public Quaternion rotation;
-        public Vector3 scale;
+        internal Vector3 translation;
+        internal Quaternion rotation;
+        internal Vector3 scale;
     }
 
     public class MeshFilter : Component
@@ -217,22 +215,20 @@ namespace UnityEngine
 
         public Transform rootBone { get { return m_RootBone; } set { m_RootBone = value; } }
 
-        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
+        internal Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
     }
 
     public class LODGroup : Component
     {
-        /// <summary>The level forced by ForceLOD (-1: none).</summary>
-        public int forcedLevel = -1;
-
-        public void ForceLOD(int index) { forcedLevel = index; }
+        /// <summary>Nothing is drawn, so no level of detail is kept.</summary>
+        public void ForceLOD(int index) { }
     }
 
     public class Collider : Component
     {
         [SerializeField] private bool m_Enabled = true;
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+        internal bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
     }
 
     public class BoxCollider : Collider
@@ -241,17 +237,14 @@ namespace UnityEngine
 
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
 
-        [SerializeField] private Vector3 m_Center;
         [SerializeField] private Vector3 m_Size = Vector3.one;
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-
-        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+        internal Vector3 size { get { return m_Size; } set { m_Size = value; } }
 
         internal bool Intersect(Ray ray, out float distance)
         {
             distance = 0;
-            Vector3 c = transform.TransformPoint(m_Center);
+            Vector3 c = transform.position;
             Vector3 half = Vector3.Scale(transform.lossyScale, m_Size) / 2f;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z };
@@ -290,10 +283,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
 
         public Vector3 point { get; internal set; }
-
-        public float distance { get; internal set; }
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
@@ -308,15 +297,10 @@ namespace UnityEngine
                 if (box.Intersect(ray, out float d) && d <= maxDistance && d < best)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(d), distance = d };
+                    hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(d) };
                 }
             }
             return hitInfo.collider != null;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, Mathf.Infinity, ~0);
         }
     }
 
@@ -334,7 +318,7 @@ namespace UnityEngine
     {
         public static int vSyncCount { get; set; } = 1;
 
-        public static int qualityLevel { get; private set; }
+        internal static int qualityLevel { get; private set; }
 
         public static Rendering.RenderPipelineAsset renderPipeline { get; set; }
 
@@ -348,11 +332,11 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = new Matrix4x4 { rotation = Quaternion.identity, scale = Vector3.one };
 
         /// <summary>The lines drawn (world space) since the host's Scene view last cleared them.</summary>
-        public static readonly List<Vector3[]> lines = new List<Vector3[]>();
+        internal static readonly List<Vector3[]> lines = new List<Vector3[]>();
 
         public static void DrawLine(Vector3 from, Vector3 to) { lines.Add(new[] { World(from), World(to) }); }
 
-        private static Vector3 World(Vector3 p) { return matrix.translation + matrix.rotation * Vector3.Scale(matrix.scale, p); }
+        private static Vector3 World(Vector3 p) { return matrix.translation + Quaternion.Multiply(matrix.rotation, Vector3.Scale(matrix.scale, p)); }
     }
 
     public enum TextAnchor { UpperLeft = 0 }
@@ -374,7 +358,7 @@ namespace UnityEngine
     public static class GUI
     {
         /// <summary>The last text that OnGUI put on screen.</summary>
-        public static string lastLabel;
+        internal static string lastLabel;
 
         public static void Label(Rect position, string text, GUIStyle style) { lastLabel = text; }
     }
@@ -382,7 +366,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
+    public enum IndexFormat { UInt32 = 1 }
 
     public class RenderPipelineAsset : Object { }
 }

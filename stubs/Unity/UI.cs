@@ -33,11 +33,8 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
     public class Outline : Behaviour
@@ -74,11 +71,11 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
+        internal class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        internal ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
     }
 
     public class Toggle : Selectable
@@ -87,15 +84,8 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
-        [SerializeField] private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set { m_Group = value; }
-        }
 
         public bool isOn
         {
@@ -104,23 +94,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value && m_Group != null) m_Group.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
-            }
-        }
-    }
-
-    public class ToggleGroup : Behaviour
-    {
-        [SerializeField] private bool m_AllowSwitchOff;
-
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
-
-        internal void NotifyToggleOn(Toggle on)
-        {
-            foreach (Toggle t in StandIn.Engine.FindObjectsOfType<Toggle>().Where(t => t.group == this && t != on).ToList())
-            {
-                t.isOn = false;
             }
         }
     }
@@ -128,17 +102,17 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
+        internal class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1;
         [SerializeField] private float m_Value;
 
-        public SliderEvent onValueChanged = new SliderEvent();
+        [SerializeField] internal SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
+        internal float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
 
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
+        internal float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
 
         public float value
         {
@@ -156,14 +130,14 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
+        internal class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] private string m_Text = "";
 
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        [SerializeField] internal OnChangeEvent onValueChanged = new OnChangeEvent();
 
         /// <summary>True once ActivateInputField has given it the keyboard focus.</summary>
-        public bool isFocused { get; internal set; }
+        internal bool isFocused { get; set; }
 
         public string text
         {
@@ -206,14 +180,9 @@ namespace TMPro
 
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
 
         public Vector2 position { get; set; }
     }
@@ -223,14 +192,12 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
     }
 
-    public interface IEventSystemHandler { }
-
-    public interface IPointerEnterHandler : IEventSystemHandler
+    public interface IPointerEnterHandler
     {
         void OnPointerEnter(PointerEventData eventData);
     }
 
-    public interface IPointerExitHandler : IEventSystemHandler
+    public interface IPointerExitHandler
     {
         void OnPointerExit(PointerEventData eventData);
     }
@@ -300,7 +267,6 @@ namespace StandIn
             if (toggle != null && toggle.enabled)
             {
                 if (!toggle.interactable) return false;
-                if (toggle.isOn && toggle.group != null && !toggle.group.allowSwitchOff) return true;
                 toggle.isOn = !toggle.isOn;
                 return true;
             }
