@@ -101,38 +101,30 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-        public void SetFloat(string name, float value)
+        public void SetFloat(string name, float value) { Put(m_FloatNames, m_Floats, name, value); }
+
+        internal float GetFloat(string name) { return Get(m_FloatNames, m_Floats, name, 0f); }
+
+        public void SetColor(string propertyName, Color value) { Put(m_ColorNames, m_Colors, propertyName, value); }
+
+        internal Color GetColor(string propertyName) { return Get(m_ColorNames, m_Colors, propertyName, Color.clear); }
+
+        /// <summary>A shader property's value, kept in two serialized lists (names, values).</summary>
+        private static void Put<T>(List<string> names, List<T> values, string name, T value)
         {
-            int i = m_FloatNames.IndexOf(name);
-            if (i >= 0) m_Floats[i] = value;
+            int i = names.IndexOf(name);
+            if (i >= 0) values[i] = value;
             else
             {
-                m_FloatNames.Add(name);
-                m_Floats.Add(value);
+                names.Add(name);
+                values.Add(value);
             }
         }
 
-        internal float GetFloat(string name)
+        private static T Get<T>(List<string> names, List<T> values, string name, T unset)
         {
-            int i = m_FloatNames.IndexOf(name);
-            return i >= 0 ? m_Floats[i] : 0;
-        }
-
-        public void SetColor(string propertyName, Color value)
-        {
-            int i = m_ColorNames.IndexOf(propertyName);
-            if (i >= 0) m_Colors[i] = value;
-            else
-            {
-                m_ColorNames.Add(propertyName);
-                m_Colors.Add(value);
-            }
-        }
-
-        internal Color GetColor(string propertyName)
-        {
-            int i = m_ColorNames.IndexOf(propertyName);
-            return i >= 0 ? m_Colors[i] : Color.clear;
+            int i = names.IndexOf(name);
+            return i >= 0 ? values[i] : unset;
         }
     }
 
