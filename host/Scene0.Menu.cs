@@ -48,9 +48,9 @@ namespace Host
             Kit.Button(lem.PlaySubScreen, "Pvp", "JcJ", lem, "onPlayPvpButtonClicked").gameObject.AddComponent<PVPButton>().lightManager = choiceLights;
             Kit.Button(lem.PlaySubScreen, "Back", "Retour", lem, "onBackToHomeButtonClicked");
             lem.PlayDungeonSubScreen = Kit.Obj("Dungeon", lem.menuScreen, false);
-            Kit.Button(lem.PlayDungeonSubScreen, "Back", "Retour", lem, "onBackToPlayScreenButtonClicked");
+            Kit.On(Kit.Button(lem.PlayDungeonSubScreen, "Back", "Retour", lem, "onBackToPlayScreenButtonClicked").onClick, lem, "onCancelSubscriptionToMatchmaking");
             lem.PlayPvpSubScreen = Kit.Obj("Pvp", lem.menuScreen, false);
-            Kit.Button(lem.PlayPvpSubScreen, "Back", "Retour", lem, "onBackToPlayScreenButtonClicked");
+            Kit.On(Kit.Button(lem.PlayPvpSubScreen, "Back", "Retour", lem, "onBackToPlayScreenButtonClicked").onClick, lem, "onCancelSubscriptionToMatchmaking");
 
             BuildHeroMenu();
             BuildSettings();

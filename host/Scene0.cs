@@ -125,7 +125,7 @@ namespace Host
             // The hero slots HeroesLoader makes go on the hero choice screen, their preview beside them.
             lem.CharacterChoiceScreen = Kit.Obj("CharacterChoice", canvas, false);
             heroesLoader.heroesContainer = Kit.Obj("Heroes", lem.CharacterChoiceScreen);
-            heroesLoader.previewManager = Kit.Add<CharacterPreviewManager>("HeroPreview", (GameObject)null);
+            heroesLoader.previewManager = Kit.Add<CharacterPreviewManager>("HeroPreview", lem.CharacterChoiceScreen);
             heroesLoader.previewManager.referenceCanvas = canvas.GetComponent<Canvas>();
             heroesLoader.previewManager.targetPositionOnScreen = (RectTransform)Kit.Obj("PreviewAnchor", lem.CharacterChoiceScreen).transform;
             heroesLoader.heroSlotPrefab = Kit.Prefab("HeroSlot", slot =>

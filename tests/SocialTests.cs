@@ -28,12 +28,16 @@ public class SocialTests
         using (TestServer server = new TestServer())
         {
             Befriend(server, "Alice", "Bob");
-            server.Server.Store.ProgressByUser["alice"].scorepvp = 1400;
             using (Player alice = Start(server, "alice"))
             {
                 alice.WaitFor(Row + "/Pseudo: \"Bob\"");
                 alice.WaitFor(Row + "/Status: \"Ami\"");
                 alice.WaitFor(Row + "/Dot: couleur FF0000");
+                alice.WaitFor("Canvas/Menu/Header/Pseudo: \"Alice (Rang JcJ : Argent)\"");
+                // Only the chat's EO, asked again when the list opens, brings the new score.
+                server.Server.Store.ProgressByUser["alice"].scorepvp = 1400;
+                alice.Click("Canvas/Menu/Friends/Close");
+                alice.Click("Canvas/Menu/FriendsButton");
                 alice.WaitFor("Canvas/Menu/Header/Pseudo: \"Alice (Rang JcJ : Or)\"");
                 using (Player bob = Start(server, "bob"))
                 {

@@ -1,3 +1,5 @@
+// Stand-in of the game's battle server: the battle lobbies, each on its own port, that play the
+// draft, the placement and the turns for their players.
 using System;
 using System.Collections.Generic;
 using System.IO;

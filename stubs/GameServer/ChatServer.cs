@@ -1,3 +1,4 @@
+// Stand-in of the game's chat server: friends' presence, private chat, groups and friendly battles.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,3 +1,5 @@
+// Stand-in of the game's HTTP API and asset files: accounts, game data, progress, friends,
+// appearances and players, and the bundles with their manifest.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+// Stand-in of the game's TCP servers' common part: line connections that begin with the AT login line.
 using System;
 using System.Collections.Generic;
 using System.IO;

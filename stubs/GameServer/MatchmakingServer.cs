@@ -1,3 +1,4 @@
+// Stand-in of the game's matchmaking server: the queue of subscriptions and the lobbies it opens.
 using System.Collections.Generic;
 using System.Linq;
 

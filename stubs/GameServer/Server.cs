@@ -1,3 +1,4 @@
+// Stand-in of the game's servers as one whole: their ports and folders, and the parts it starts.
 using System;
 using System.IO;
 using System.Net;

@@ -1,3 +1,4 @@
+// Stand-in of the game server's storage: accounts, sessions, progress and the state files.
 using System;
 using System.Collections.Generic;
 using System.IO;
