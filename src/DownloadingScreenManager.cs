@@ -93,12 +93,23 @@ public class DownloadingScreenManager : MonoBehaviour
             yield return null;
         }
 
+        // A failed download is shown in the popup and ends the chain: no bundle is handed on.
+        if (request.result != UnityEngine.Networking.UnityWebRequest.Result.Success)
+        {
+            loginEventManager.popupManager.display("Une erreur est survenue lors de la connexion au serveur, veuillez nous excuser pour ce désagrément. Nous faisons notre mieux pour revenir à une situation normale." + request.error, "Ok", () =>
+                {
+                });
+            request.Dispose();
+            yield break;
+        }
+
         // A bundle already in the map is reused, because loading the same bundle twice in Unity
         // fails.
         if (!mapBundle.ContainsKey(nameBundle) || (mapBundle.ContainsKey(nameBundle) && mapBundle[nameBundle] == null))
         {
             mapBundle[nameBundle] = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(request);
         }
+        request.Dispose();
         callback(mapBundle[nameBundle]);
     }
 

@@ -186,7 +186,7 @@ public class FriendListItemInfo : MonoBehaviour
                 // characters that break the URL.
                 StartCoroutine(
                     API.DeleteHttp(
-                        Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + model.friendPseudo,
+                        Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(model.friendPseudo),
                         (UnityWebRequest www) => {
                             if (www.result != UnityWebRequest.Result.Success)
                             {
@@ -214,7 +214,7 @@ public class FriendListItemInfo : MonoBehaviour
         {
             StartCoroutine(
                     API.PutHttp(
-                        Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + model.friendPseudo, "{}",
+                        Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(model.friendPseudo), "{}",
                         (UnityWebRequest www) => {
                             if (www.result != UnityWebRequest.Result.Success)
                             {
@@ -240,7 +240,7 @@ public class FriendListItemInfo : MonoBehaviour
         {
             StartCoroutine(
                 API.PutHttp(
-                    Configuration.ArenaAPIServerURL + "/friends/refuse?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + model.friendPseudo, "{}",
+                    Configuration.ArenaAPIServerURL + "/friends/refuse?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(model.friendPseudo), "{}",
                     (UnityWebRequest www) => {
                         if (www.result != UnityWebRequest.Result.Success)
                         {
@@ -258,7 +258,7 @@ public class FriendListItemInfo : MonoBehaviour
         {
             StartCoroutine(
                 API.PutHttp(
-                    Configuration.ArenaAPIServerURL + "/friends/refuse?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + model.friendPseudo, "{}",
+                    Configuration.ArenaAPIServerURL + "/friends/refuse?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(model.friendPseudo), "{}",
                     (UnityWebRequest www) => {
                         if (www.result != UnityWebRequest.Result.Success)
                         {

@@ -54,9 +54,9 @@ public class FriendListManager : MonoBehaviour
                         "Annuler",
                         delegate (string text)
                         {
-                            // The typed nickname is appended to the query string as entered, so
-                            // characters such as & or spaces change the request sent.
-                            StartCoroutine(API.PostHttp(Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + text,"{}", delegate (UnityWebRequest www)
+                            // The typed nickname is escaped, so characters such as & or spaces stay
+                            // part of it.
+                            StartCoroutine(API.PostHttp(Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(text),"{}", delegate (UnityWebRequest www)
                             {
                                 // Any non-success result, including a network error or an HTTP
                                 // error status, shows the same generic failure popup.

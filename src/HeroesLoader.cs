@@ -60,8 +60,8 @@ public class HeroesLoader : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // isDone is set before the request starts, so the request is made only once even if it
-        // fails.
+        // isDone is set before the request starts, so one request runs at a time; a failed one
+        // clears it again.
         if (!isDone && DownloadingScreenManager.getInstance().isDone)
         {
             isDone = true;
@@ -101,6 +101,11 @@ public class HeroesLoader : MonoBehaviour
                             heroesMap.Add(hero.id, hero);
                             heroesAssetsMap.Add(hero.id, hsm);
                         }
+                    }
+                    else
+                    {
+                        // A failed request is made again on the next frame.
+                        isDone = false;
                     }
                 }));
         }

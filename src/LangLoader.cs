@@ -95,6 +95,9 @@ public class LangLoader : MonoBehaviour
                     {
                         if (PlayerPrefs.GetString("version") != version.majorversion + "." + version.minorversion)
                         {
+                            // The stale file goes first: should the download fail, the next launch
+                            // finds no file and downloads it again.
+                            File.Delete(filePath);
                             checkLanguageFile(filePath, true);
                             
                             // The new version is saved right after the download starts, before it
@@ -111,6 +114,11 @@ public class LangLoader : MonoBehaviour
                         checkLanguageFile(filePath, true);
                         PlayerPrefs.SetString("version", version.majorversion + "." + version.minorversion);
                     }
+                }
+                else
+                {
+                    // Without the server's version the cached file, if any, is read.
+                    checkLanguageFile(filePath, false);
                 }
             }));
     }

@@ -80,6 +80,12 @@ public class MapLoader : MonoBehaviour
 
                     StartCoroutine(loadResourcesAndConstructMap(loadWaiting, currentMap));
                 }
+                else
+                {
+                    gameEventManager.popupManager.display("Une erreur est survenue lors de la connexion au serveur, veuillez nous excuser pour ce désagrément. Nous faisons notre mieux pour revenir à une situation normale." + www.Request.error, "Ok", () =>
+                        {
+                        });
+                }
             }));
     }
     IEnumerator loadResourcesAndConstructMap(Dictionary<string, AssetBundleRequest> loadWaiting, ModelMap currentMap){

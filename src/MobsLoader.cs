@@ -111,6 +111,11 @@ public class MobsLoader : MonoBehaviour
                             mobsMap.Add(mob.id, mob);
                         }
                     }
+                    else
+                    {
+                        // A failed request is made again on the next frame.
+                        isDone = false;
+                    }
                 }));
         }
     }

@@ -46,8 +46,7 @@ public class PopupDisplay : MonoBehaviour
     }
 
     /// <summary>
-    /// textInput is not applied; the field keeps whatever text it held, and ok passes that text to
-    /// callbackOkInput.
+    /// The field starts with textInput, and ok passes the text it then holds to callbackOkInput.
     /// </summary>
     public void displayInput(string textMessage, string textOK, string textInput, string textCancel, System.Action<string> callbackOkInput, System.Action callbackCancel)
     {
@@ -58,6 +57,7 @@ public class PopupDisplay : MonoBehaviour
         this.okGO.SetActive(true);
         this.cancelGO.SetActive(true);
         this.inputText.gameObject.SetActive(true);
+        this.inputText.text = textInput;
         this.okText.text = textOK;
         this.cancelText.text = textCancel;
         gameObject.SetActive(true);

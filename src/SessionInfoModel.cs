@@ -22,27 +22,29 @@ public class SessionInfoModel : MonoBehaviour
     private int amountLossDungeon;
     private int eloRating;
 
+    /// <summary>
+    /// The instance is set as the component is created, so callers that run before its Start
+    /// find it too.
+    /// </summary>
     private SessionInfoModel()
     {
+        instance = this;
     }
 
     /// <summary>
-    /// With no instance yet it reloads the active scene and still returns null this call, so
-    /// callers must handle null.
+    /// With no instance (a scene without the component) it reloads the active scene and still
+    /// returns null this call, so callers must handle null.
     /// </summary>
     public static SessionInfoModel getInstance()
     {
         if (instance == null)
         {
-            // Reloading is meant to let the scene's component run Start and register itself.
+            // Reloading is meant to let the scene's component be created again and register itself.
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
         }
         return instance;
     }
 
-    /// <summary>
-    /// The instance is set only in Start, so calls made before the first frame see null.
-    /// </summary>
     private void Start()
     {
         SessionInfoModel.instance = this;

@@ -103,6 +103,11 @@ public class SpellsLoader : MonoBehaviour
                             }
                         }
                     }
+                    else
+                    {
+                        // A failed request is made again on the next frame.
+                        isDone = false;
+                    }
                 }));
         }
     }

@@ -40,7 +40,11 @@ public class ThreadUtils : MonoBehaviour
     public void ExecuteInUpdate(Action<UnityEngine.Object> callback = null)
     {
         mut.WaitOne();
-        postponedUpdate.Add(callback);
+        // A call without a callback has nothing to run.
+        if (callback != null)
+        {
+            postponedUpdate.Add(callback);
+        }
         mut.ReleaseMutex();
     }
 }

@@ -8,15 +8,30 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The server stand-in on free loopback ports, with its own state folder.</summary>
+/// <summary>
+/// The server stand-in on free loopback ports, with its own state folder, and with a copy of its
+/// data folder when a test changes the data.
+/// </summary>
 public sealed class TestServer : IDisposable
 {
     public readonly GameServer.Server Server;
     private readonly string state = Path.Combine(Path.GetTempPath(), "gs-test-" + Guid.NewGuid().ToString("N"));
 
-    public TestServer()
+    public TestServer(bool ownData = false)
     {
-        Server = new GameServer.Server(new GameServer.ServerOptions { HttpPort = 0, ChatPort = 0, MatchmakingPort = 0, BattlePort = 0, StateDir = state });
+        GameServer.ServerOptions options = new GameServer.ServerOptions { HttpPort = 0, ChatPort = 0, MatchmakingPort = 0, BattlePort = 0, StateDir = state };
+        if (ownData)
+        {
+            string data = options.DataDir;
+            options.DataDir = Path.Combine(state, "data");
+            foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(options.DataDir, Path.GetRelativePath(data, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+        }
+        Server = new GameServer.Server(options);
         Server.Start();
     }
 

@@ -31,6 +31,20 @@ public class StartTests
     }
 
     [Fact]
+    public void ABundleMissingOnTheServerIsToldInThePopup()
+    {
+        using (TestServer server = new TestServer(ownData: true))
+        using (Player player = new Player(server))
+        {
+            player.WaitFor("Canvas/Popup/Text", "Mettre à jour maintenant ?");
+            File.Delete(server.Server.Store.DataPath("bundles/avatars_heroes"));
+            player.Click("Canvas/Popup/Ok");
+            player.WaitFor("Canvas/Popup/Text", "Une erreur est survenue lors de la connexion au serveur", "404");
+            Assert.DoesNotContain(player.Show(), l => l.StartsWith("Canvas/LoginScreen"));
+        }
+    }
+
+    [Fact]
     public void GameDataIsFetchedAndTheLanguagesAreKeptWithTheirVersion()
     {
         using (TestServer server = new TestServer())
@@ -53,6 +67,27 @@ public class StartTests
             Assert.True(server.HasRequested("GET /versions"));
             Assert.False(server.HasRequested("GET /languages"));
             Directory.Delete(profile, true);
+        }
+    }
+
+    [Fact]
+    public void SpellsThatFailToComeAreAskedAgain()
+    {
+        using (TestServer server = new TestServer(ownData: true))
+        {
+            string spells = server.Server.Store.DataPath("spells.json");
+            File.Move(spells, spells + ".aside");
+            using (Player alice = new Player(server).Download())
+            {
+                while (!server.HasRequested("GET /spells")) alice.Do("wait 0.1");
+                File.Move(spells + ".aside", spells);
+                alice.Login("alice", "alice-pass");
+                alice.Click("Canvas/Menu/Home/Heroes");
+                alice.WaitFor("Canvas/HeroMenu/HeroList/Content/HeroItem(Clone)[1]/Avatar: image mage");
+                alice.Click("Canvas/HeroMenu/HeroList/Content/HeroItem(Clone)[1]");
+                alice.Click("Canvas/HeroMenu/HeroList/Validate");
+                alice.WaitFor("Canvas/HeroMenu/HeroDetail/Items/DetailItem(Clone)[1]/Avatar: image feu");
+            }
         }
     }
 
