@@ -31,8 +31,8 @@ public class BattleMessageProcessor : MonoBehaviour
     void Update()
     {
         // Phase codes BC, BP and BF are checked in their own chain, so a message can also match a
-        // code in the chain below.
-        foreach (string message in client.messageToProcess)
+        // code in the chain below. A message that fails to parse is logged and skipped.
+        foreach (string message in client.messageToProcess) try
         {
             if (message.StartsWith("BC"))
             {
@@ -295,8 +295,11 @@ public class BattleMessageProcessor : MonoBehaviour
                 AnimationManager.getInstance().addAnimation(new TriggerInvocationTriggeredAction(gameEventManager, invocationtriggertiger, invocationid, casterentity));
             }
         }
-        // Clears after the whole batch; an exception above leaves the queue uncleared, so the same
-        // messages are handled again next frame.
+        catch (Exception e)
+        {
+            Debug.Log(e.ToString());
+        }
+        // Clears after the whole batch, so each message is handled once.
         client.messageToProcess.Clear();
     }
 

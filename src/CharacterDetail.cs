@@ -25,7 +25,7 @@ public class CharacterDetail : MonoBehaviour
     {
         if(modelEntity!=null) {
             // myTeamId stays -1 when there is no battle data. The name is then white, and the
-            // background is reset to white.
+            // background is reset to white; otherwise both take the team's colour.
             ModelBattle battleData = LoginEventManager.getInstance().getBattleData();
             int myTeamId = -1;
 
@@ -39,6 +39,7 @@ public class CharacterDetail : MonoBehaviour
             {
                 // Rich-text colour names that TextMeshPro recognises.
                 nameColor = (modelEntity.getTeamId()==myTeamId)?"green":"red";
+                backgroundObj.color = (modelEntity.getTeamId()==myTeamId)?allyColor:enemyColor;
             }
 
             string firstText = "<b><color="+nameColor+">"+modelEntity.getName()+"</color></b>";

@@ -180,8 +180,8 @@ public class CharacterLaunchSpellAction: BattleActionToAnimate {
         this.isFirstUpdate = false;		
 
         this.ellapseTime(deltatime);
-        // Example: totalDuration 2.0, elapsed 1.9 and delta 0.3 give elapsed 2.2, so 0.3 - 0.2 =
-        // 0.1 is left for the next action.
+        // Example: totalDuration 2.0, elapsed 1.9 and delta 0.3 give elapsed 2.2, so the 0.2 past
+        // the end is left for the next action.
         if(this.getEllapsedTime() >= this.totalDuration) {
             // Zones are recomputed after the spell has changed the model, and the path zone is
             // shown again even when no spell was found.
@@ -191,7 +191,7 @@ public class CharacterLaunchSpellAction: BattleActionToAnimate {
             // Afficher la zone de chemin
             this.gameEventManager.getBattleData().setDisplayPathZone(true);
 
-            float remainingTime = deltatime - (this.getEllapsedTime() - this.totalDuration);
+            float remainingTime = this.getEllapsedTime() - this.totalDuration;
             // Clamped at 0 so the manager never receives negative leftover time.
             this.notifyAnimationFinished(remainingTime > 0 ? remainingTime : 0);
         }

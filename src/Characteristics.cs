@@ -183,8 +183,8 @@ public class Characteristics
             }
         }
         // An instant remove_state is always passed on for this turn, even when the limit blocked
-        // storing it.
-        if (e.Effectname.Equals("remove_state")&&e.nbtourduration==0&&e.nbtourdelay==0) {
+        // storing it; once only, when it was not stored.
+        if (e.Effectname.Equals("remove_state")&&e.nbtourduration==0&&e.nbtourdelay==0&&!applyOnThisTurn.Contains(e)) {
             applyOnThisTurn.Add(e);
         }
         applyEffectsOnThisTurn(applyOnThisTurn);

@@ -44,7 +44,8 @@ public class HeroSlotModel : MonoBehaviour
         transform.position = pos;
         transform.localScale = Vector3.one;
 
-        buttonComponent.interactable = gameEventManager.isHeroSelectable(heroId) && previewManager.getPreviewedSlot() != this;
+        // Without an event manager there is no draft to consult, as in SelectHero.
+        buttonComponent.interactable = (gameEventManager == null || gameEventManager.isHeroSelectable(heroId)) && previewManager.getPreviewedSlot() != this;
         iconColor = iconContainer.color;
         // Disabled heroes are drawn at 10 percent opacity.
         iconColor.a = (buttonComponent.interactable) ? 1.0f : 0.1f;

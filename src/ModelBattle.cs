@@ -506,9 +506,9 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                                 {
                                     Sprite sprite = SpellsLoader.getInstance().getSpellsSpriteMap()[modelHeroSpell.idspell];
                                     ModelSpell modelSpell = SpellsLoader.getInstance().getSpellsModelMap()[modelHeroSpell.idspell];
-                                    // Hero slots take the UISpellSlot from the slot itself, mob
-                                    // slots from its parent. indexSlot only grows for spells that
-                                    // have a sprite, so spells without one leave no gap.
+                                    // Hero and mob slots take the UISpellSlot from the slot itself.
+                                    // indexSlot only grows for spells that have a sprite, so spells
+                                    // without one leave no gap.
                                     UISpellSlot spellSlotImage = gameEventManager.battleUIElements.actionBarSlotsManager.slots[indexSlot++].transform.GetComponent<UISpellSlot>();
                                     UISpellInfo spellInfo = new UISpellInfo();
                                     spellInfo.ID = modelSpell.id;
@@ -537,7 +537,7 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                                 {
                                     Sprite sprite = SpellsLoader.getInstance().getSpellsSpriteMap()[modelMobSpell.idspell];
                                     ModelSpell modelSpell = SpellsLoader.getInstance().getSpellsModelMap()[modelMobSpell.idspell];
-                                    UISpellSlot spellSlotImage = gameEventManager.battleUIElements.actionBarSlotsManager.slots[indexSlot++].transform.parent.GetComponent<UISpellSlot>();
+                                    UISpellSlot spellSlotImage = gameEventManager.battleUIElements.actionBarSlotsManager.slots[indexSlot++].transform.GetComponent<UISpellSlot>();
                                     UISpellInfo spellInfo = new UISpellInfo();
                                     spellInfo.ID = modelSpell.id;
                                     spellInfo.Name = modelSpell.Name;
@@ -697,7 +697,10 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                 lifeCarac.setCurrentValue(lifeCarac.getCurrentValue() - damage);
                 if (damage > 0)
                 {
-                    entityMonoBehavior.setFloatingDamage(damage);
+                    if (entityMonoBehavior != null)
+                    {
+                        entityMonoBehavior.setFloatingDamage(damage);
+                    }
                     if (!entity.isAlive())
                     {
                         lifeCarac.setCurrentValue(0);
@@ -711,7 +714,10 @@ public class ModelBattle : IPlayerContextEventListener, IModelEntityEventListene
                 {
                     if (damage < 0)
                     {
-                        entityMonoBehavior.setFloatingHeal(damage);
+                        if (entityMonoBehavior != null)
+                        {
+                            entityMonoBehavior.setFloatingHeal(damage);
+                        }
 
                         if (lifeCarac.getCurrentValue() > lifeCarac.getMaxValue())
                         {

@@ -170,9 +170,10 @@ public class ModelMapRuntime
 
 
     /// <summary>
-    /// Blends linearly from the floor cell to the ceil cell using dx+dy. For example, halfway along
-    /// x (dx=0.5, dy=0) from height 1 to height 3 gives 2. When only one of the two cells exists,
-    /// its height is used; when neither exists, the result is 0.
+    /// Blends linearly from the floor cell to the ceil cell by the larger of dx and dy, so the
+    /// height stays between the two. For example, halfway along x (dx=0.5, dy=0) from height 1 to
+    /// height 3 gives 2. When only one of the two cells exists, its height is used; when neither
+    /// exists, the result is 0.
     /// </summary>
     public float getElevationInterpolation(float x, float y)
     {
@@ -191,7 +192,7 @@ public class ModelMapRuntime
 
         if (cellStart != null && cellEnd != null)
         {
-            elevation = ((cellEnd.y - cellStart.y) * (dx + dy)) + cellStart.y;
+            elevation = ((cellEnd.y - cellStart.y) * Mathf.Max(dx, dy)) + cellStart.y;
         }
         else
         {

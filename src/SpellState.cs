@@ -145,12 +145,12 @@ public class SpellState
                 if (!bCheckTargetCondition ||
                     this.targetTypeConditionMatch(this.launcher, target, this.spell))
                 {
-                    // A target not yet in the dictionary has no casts this turn and is allowed
-                    // even when nbbytarget is 0. Once it has been cast on, nbbytarget caps it, so
-                    // 0 or less then blocks it.
+                    // A target not yet in the dictionary has no casts this turn and is allowed.
+                    // Once it has been cast on, nbbytarget caps it; 0 or less means no limit, as
+                    // for nbbyturn.
                     if (this.nbLaunchPerTarget.ContainsKey(target))
                     {
-                        if (this.nbLaunchPerTarget[target] < this.spell.nbbytarget)
+                        if (this.spell.nbbytarget <= 0 || this.nbLaunchPerTarget[target] < this.spell.nbbytarget)
                         {
                             result = true;
                         }

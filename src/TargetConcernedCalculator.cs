@@ -216,10 +216,9 @@ public class TargetConcernedCalculator
         }
         else if (e.targetconcerned == ModelSpellEffect.TargetConcernedEnum.summoner)
         {
-            // The parent is added even if the summoner is dead. Only the launcher's own life is
-            // checked.
+            // The parent is added only while both the launcher and the summoner are alive.
             if (((ModelEntity)launcher) != null && ((ModelEntity)launcher).isAlive()
-                && ((ModelEntity)launcher).getParent() != null)
+                && ((ModelEntity)launcher).getParent() != null && ((ModelEntity)launcher).getParent().isAlive())
             {
                 toReturn.Add((ISpellLauncher)((ModelEntity)launcher).getParent());
             }

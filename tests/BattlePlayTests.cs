@@ -183,6 +183,8 @@ public class BattlePlayTests
         using (TestServer server = new TestServer())
         using (Player alice = Dungeon(server, 3))
         {
+            // A line short of a field is skipped; the next one plays once.
+            Assert.True(server.Server.Send("Alice", "bf2"));
             Assert.True(server.Server.Send("Alice", "bf2;15"));
             alice.WaitFor("damage(Clone): nombre 15");
             alice.WaitFor(Ui + "Nameplates/Nameplate(Clone)[1]/Life: jauge 0.75");
@@ -224,6 +226,11 @@ public class BattlePlayTests
             server.Server.Send("Alice", "bd2");
             alice.WaitFor(Mob + "[0]: animation déclencheurs Die");
             alice.WaitGone(Ui + "Nameplates/Nameplate(Clone)[1]/Life");
+
+            // A mob she controls gets the turn: the bar holds its spells.
+            server.Server.Send("Alice", "ES4,1,1,1,0,5,-1,Alice");
+            server.Server.Send("Alice", "bt4;30");
+            alice.WaitFor(Ui + "ActionBar/Spell[0]: sort Morsure");
         }
     }
 

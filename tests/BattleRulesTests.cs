@@ -42,4 +42,21 @@ public class BattleRulesTests : IClassFixture<InProcessGame>
             Assert.Equal(expected, Path(battle, 1, 2, 2, new List<Obstacle> { new Obstacle(2, enemyY, true) }));
         }
     }
+
+    [Fact]
+    public void ASpellWithoutATargetLimitIsCastAgainOnTheSameTarget()
+    {
+        ModelBattle battle = Battle(3, 1, new BattleEntityModel(1, true, 1, 1, 0, 0, -1, ""), new BattleEntityModel(2, true, 1, 2, 2, 0, -1, ""));
+        SpellState state = new SpellState(battle.getEntity(1), new ModelSpell { nbbyturn = 0, nbbytarget = 0 }, 1);
+        state.applyLaunchOnTarget(battle.getEntity(2));
+        Assert.True(state.canLaunchOnTarget(battle.getEntity(2), false));
+    }
+
+    [Fact]
+    public void TheHeightBetweenTwoCellsStaysBetweenTheirHeights()
+    {
+        ModelBattle battle = Battle(2, 2);
+        battle.getMap().getMapData(1, 1).y = 2;
+        Assert.Equal(1f, battle.getMap().getElevationInterpolation(0.5f, 0.5f));
+    }
 }
