@@ -175,6 +175,11 @@ public class BigMeshOptimizer : MonoBehaviour {
                 if (mr != null) {
                     mr.material = mat;
                 }
+
+                MeshCollider mc = globalMesh.GetComponent<MeshCollider>();
+                if (mc != null) {
+                    mc.sharedMesh = existingMesh.mesh;
+                }
             }
 
             List<GameObject> globalMeshChildren = new List<GameObject>();

@@ -21,19 +21,20 @@ public class CameraShaking : MonoBehaviour
             float x = UnityEngine.Random.Range(-1f, 1f) * magnitude;
             float y = UnityEngine.Random.Range(-1f, 1f) * magnitude;
 
-            transform.localPosition = new Vector3(x, y, originalPos.z);
+            transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 
             elapsed += UnityEngine.Time.deltaTime;
 
             yield return null;
         }
 
-        transform.localPosition = Vector3.zero;
+        transform.localPosition = originalPos;
     }
 
     /// <summary>
     /// dest.y is not a height: it is the orthographic size to reach, while the target keeps its own
     /// y. With centerBySource, dest is an absolute position; otherwise it is an offset from source.
+    /// Angles turn the short way, and the destination is set once the time is up.
     /// </summary>
     public IEnumerator Move(AnimatedEntity source, float duration, Vector3 dest, Vector3 rot, Boolean centerBySource = false)
     {
@@ -63,9 +64,9 @@ public class CameraShaking : MonoBehaviour
             {
                 float x = Mathf.Lerp(originalPos.x, destPos.x, t);
                 float z = Mathf.Lerp(originalPos.z, destPos.z, t);
-                float rotx = Mathf.Lerp(originalRot.x, rot.x, t);
-                float roty = Mathf.Lerp(originalRot.y, rot.y, t);
-                float rotz = Mathf.Lerp(originalRot.z, rot.z, t);
+                float rotx = Mathf.LerpAngle(originalRot.x, rot.x, t);
+                float roty = Mathf.LerpAngle(originalRot.y, rot.y, t);
+                float rotz = Mathf.LerpAngle(originalRot.z, rot.z, t);
 
                 cameraTarget.transform.localPosition = new Vector3(x, originalPos.y, z);
                 cameraTarget.transform.localEulerAngles = new Vector3(rotx, roty, rotz);
@@ -75,6 +76,9 @@ public class CameraShaking : MonoBehaviour
                 t += Time.deltaTime/duration;
                 yield return null;
             }
+            cameraTarget.transform.localPosition = new Vector3(destPos.x, originalPos.y, destPos.z);
+            cameraTarget.transform.localEulerAngles = rot;
+            camMain.orthographicSize = dest.y;
         }
     }
 

@@ -80,7 +80,7 @@ public class MapInstantiator : MonoBehaviour
                 int resourceType = 1;
                 
                 // Create a wall
-                if (i == 0 || j == 0 || i == 9 || j == 9)
+                if (i == 0 || j == 0 || i == this.Width - 1 || j == this.Height - 1)
                 {
                     newPosition.y = 0.7f;
                     resourceType = 0;

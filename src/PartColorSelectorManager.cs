@@ -44,9 +44,8 @@ public class PartColorSelectorManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Flips the flag so it differs from isSelected's default of false, which makes the first
-        // Update apply the outline.
-        previousSelected = !previousSelected; // !!
+        // The flag starts opposite to isSelected, which makes the first Update apply the outline.
+        previousSelected = !isSelected;
         previousColor = Color.black;
         // A fully transparent previous colour can never equal the current colour with alpha forced
         // to 1, so the first frame always paints the swatch.

@@ -291,6 +291,7 @@ public class PolytopeAppearance : MonoBehaviour
             ApplyMaterial(maleCurrentHead);
             ApplyMaterial(maleCurrentHelmet);
             ApplyMaterial(maleCurrentLegs);
+            ApplyMaterial(maleCurrentCape);
 
             ApplyMaterial(femaleCurrentBody);
             ApplyMaterial(femaleCurrentBoots);
@@ -300,6 +301,7 @@ public class PolytopeAppearance : MonoBehaviour
             ApplyMaterial(femaleCurrentHead);
             ApplyMaterial(femaleCurrentHelmet);
             ApplyMaterial(femaleCurrentLegs);
+            ApplyMaterial(femaleCurrentCape);
         }
         if (characterDefaultParts != null)
         {
@@ -661,9 +663,10 @@ public class PolytopeAppearance : MonoBehaviour
             Destroy(replacementStuff);
 
         }
-        else
+        else if (defaultBeard != null)
         {
-            // A null prefab means "no replacement": the default part comes back.
+            // A null prefab means "no replacement": the default part, if this sex has one, comes
+            // back.
             defaultBeard.SetActive(true);
         }
     }

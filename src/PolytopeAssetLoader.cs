@@ -15,7 +15,7 @@ public class PolytopeAssetLoader : MonoBehaviour
     [SerializeField] public string[] bundleNames;
     private Dictionary<PolytopeAppearance.Sexe, Dictionary<PolytopeAppearance.Part, List<string>>> modularAssetsMap;
     private Dictionary<string, GameObject> prefabsCache;
-    private AssetBundle modularArmorBundle;
+    private List<AssetBundle> modularArmorBundles = new List<AssetBundle>();
 
     private static PolytopeAssetLoader instance;
 
@@ -41,14 +41,17 @@ public class PolytopeAssetLoader : MonoBehaviour
 
         prefabsCache = new Dictionary<string, GameObject>();
         modularAssetsMap = new Dictionary<PolytopeAppearance.Sexe, Dictionary<PolytopeAppearance.Part, List<string>>>();
+        // Both sexes have their map, even when the bundles hold nothing for one of them.
+        modularAssetsMap.Add(PolytopeAppearance.Sexe.MALE, new Dictionary<PolytopeAppearance.Part, List<string>>());
+        modularAssetsMap.Add(PolytopeAppearance.Sexe.FEMALE, new Dictionary<PolytopeAppearance.Part, List<string>>());
 
         int maxAssetNameLength = 0;
 
         foreach (string bundleName in bundleNames)
         {
-            // Bundles are read from a relative Windows path, so the lookup depends on the process
-            // working directory.
-            var bundlePath = System.IO.Path.Combine(@".\Assets\AssetBundles\Windows\", bundleName);
+            // Bundles are read under the game's data folder (the project's Assets folder in the
+            // editor), whatever the working directory.
+            var bundlePath = System.IO.Path.Combine(Application.dataPath, "AssetBundles", "Windows", bundleName);
             var bundle = AssetBundle.LoadFromFile(bundlePath);
             if (bundle == null)
             {
@@ -56,9 +59,9 @@ public class PolytopeAssetLoader : MonoBehaviour
                 continue;
             }
 
-            // Only the last bundle that loads is kept, and loadAssetCoroutine reads prefabs from
-            // that one alone.
-            modularArmorBundle = bundle;
+            // Every bundle that loads is kept; loadAssetCoroutine reads a prefab from the one that
+            // holds it.
+            modularArmorBundles.Add(bundle);
 
             // Parcourt tous les assets du bundle pour les classer
             foreach (string asset in bundle.GetAllAssetNames())
@@ -109,8 +112,7 @@ public class PolytopeAssetLoader : MonoBehaviour
     // === Retourne la liste des assets pour un sexe et un type donné ===
     public List<string> getAssetListFor(PolytopeAppearance.Sexe sexe, PolytopeAppearance.Part part)
     {
-        // Throws KeyNotFoundException when no asset for that sexe or part was found in the
-        // bundles.
+        // Throws KeyNotFoundException when no asset for that part was found in the bundles.
         return modularAssetsMap[sexe][part];
     }
 
@@ -131,8 +133,9 @@ public class PolytopeAssetLoader : MonoBehaviour
     private IEnumerator loadAssetCoroutine(string asset, Action<GameObject> callback)
     {
         AssetBundleRequest request = null;
-        if (asset != null && asset.Length > 0)
-            request = modularArmorBundle.LoadAssetAsync<GameObject>(asset);
+        AssetBundle bundle = (asset != null && asset.Length > 0) ? modularArmorBundles.Find(b => b.Contains(asset)) : null;
+        if (bundle != null)
+            request = bundle.LoadAssetAsync<GameObject>(asset);
 
         while (request != null && !request.isDone)
             yield return null;
@@ -158,11 +161,10 @@ public class PolytopeAssetLoader : MonoBehaviour
     {
         List<APIStuffAppearanceModel> toSend = new List<APIStuffAppearanceModel>();
 
-        // Throws if no MALE asset was indexed, and the FEMALE lookup below throws if no FEMALE
-        // asset was.
+        // Hair, head and beard are sent a sexe at a time, below.
         foreach (var partType in modularAssetsMap[PolytopeAppearance.Sexe.MALE].Keys)
         {
-            if (partType == PolytopeAppearance.Part.ARMES || partType == PolytopeAppearance.Part.HEAD || partType == PolytopeAppearance.Part.BEARD)
+            if (partType == PolytopeAppearance.Part.ARMES || partType == PolytopeAppearance.Part.HEAD || partType == PolytopeAppearance.Part.BEARD || partType == PolytopeAppearance.Part.HAIR)
                 continue;
 
             foreach (var maleAsset in modularAssetsMap[PolytopeAppearance.Sexe.MALE][partType])
@@ -253,16 +255,16 @@ public class PolytopeAssetLoader : MonoBehaviour
 
                 foreach (APIStuffAppearanceLoadModel appearance in appearances)
                 {
-                    // Add throws on a duplicate id or asset name, which stops the rest of the list
-                    // from loading. Calling this twice therefore fails on the second call.
-                    idToAppearanceMap.Add(appearance.id, appearance);
+                    // A duplicate id or asset name (the same asset for both sexes) keeps the last
+                    // entry, and the rest of the list still loads.
+                    idToAppearanceMap[appearance.id] = appearance;
 
                     // On enregistre les deux versions pour faciliter la recherche
                     if (appearance.assetmale != null && appearance.assetmale.Length > 0)
-                        nameToAppearanceMap.Add(appearance.assetmale.ToLower(), appearance);
+                        nameToAppearanceMap[appearance.assetmale.ToLower()] = appearance;
 
                     if (appearance.assetfemale != null && appearance.assetfemale.Length > 0)
-                        nameToAppearanceMap.Add(appearance.assetfemale.ToLower(), appearance);
+                        nameToAppearanceMap[appearance.assetfemale.ToLower()] = appearance;
                 }
             }
 
@@ -281,8 +283,9 @@ public class PolytopeAssetLoader : MonoBehaviour
     // === Ajoute une liste d’assets dans la liste à envoyer à l’API ===
     private void ManageIndividualPart(PolytopeAppearance.Sexe sexe, PolytopeAppearance.Part part, ref List<APIStuffAppearanceModel> toSend)
     {
-        // The indexer throws on a missing key before the null check below can run.
-        var partItems = modularAssetsMap[sexe][part];
+        // A part with no asset for this sexe has no list, and nothing is added.
+        List<string> partItems;
+        modularAssetsMap[sexe].TryGetValue(part, out partItems);
         if (partItems != null)
         {
             foreach (var item in partItems)
@@ -309,5 +312,11 @@ public class PolytopeAssetLoader : MonoBehaviour
         {
             isFirstUpdate = false;
         }
+    }
+
+    // The bundles are unloaded with the loader, so a new one can load them again.
+    void OnDestroy()
+    {
+        modularArmorBundles.ForEach(b => b.Unload(false));
     }
 }

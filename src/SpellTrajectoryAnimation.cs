@@ -42,9 +42,9 @@ public class SpellTrajectoryAnimation : MonoBehaviour
             if (started && timer <= seconds)
             {
                 timer += Time.deltaTime;
-                // The timer can overshoot by one frame, so percent can go slightly above 1; for
-                // example, timer 1.02 over 1 second gives 1.02.
-                percent = timer / seconds;
+                // The timer can overshoot by one frame; percent stops at 1, so the flight ends on
+                // the destination.
+                percent = Mathf.Clamp01(timer / seconds);
                 transform.position = source + (diff * percent);
             }
             else

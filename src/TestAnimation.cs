@@ -282,8 +282,7 @@ public class TestAnimation : MonoBehaviour
 				}
 			}
 
-			// Without a CameraShaking component in the scene, no shakes or camera moves happen,
-			// and the end-of-sequence camera return below would fail.
+			// Without a CameraShaking component in the scene, no shakes or camera moves happen.
 			if (cameraShaking != null) {
 
 				foreach (CameraShakeAnimation shake in shakes) {
@@ -302,15 +301,14 @@ public class TestAnimation : MonoBehaviour
 					}
 				}
 
-                // i counts the position in the list, not the static moves that have fired; the
-                // return position is captured only when the first entry fires.
-                int i = 0;
+                // The return position is captured when the first static move fires, whatever its
+                // place in the list.
                 foreach (CameraMovingAnimation camera in camerasStatic)
                 {
                     if (ellapsedTime > camera.startTime && !startedCamerasStatic.Contains(camera))
                     {
                         startedCamerasStatic.Add(camera);
-                        if (i == 0)
+                        if (startedCamerasStatic.Count == 1)
 						{
                             initialCameraPosition = cameraShaking.getCameraTargetPosition();
                         }
@@ -322,7 +320,6 @@ public class TestAnimation : MonoBehaviour
                             StartCoroutine(cameraShaking.MoveStatic(source, camera.destCoordOffset, camera.destRot, camera.faceOrientation, orientation, true));
                         }
                     }
-                    i++;
                 }
             }
 
@@ -354,13 +351,13 @@ public class TestAnimation : MonoBehaviour
 			}
 
 
-			// These return moves start a new coroutine on every frame once TotalDuration is
-			// reached, for as long as this component stays alive.
-			if (ellapsedTime >= TotalDuration && cameras.Count > 0)
+			// These return moves start once, when TotalDuration is reached: the block below then
+			// sets positionChangedNotified. Without a CameraShaking component there is none.
+			if (ellapsedTime >= TotalDuration && !positionChangedNotified && cameraShaking != null && cameras.Count > 0)
 			{
                 StartCoroutine(cameraShaking.Move(source, 1.0f, initialCameraPosition, new Vector3(0,0,0), true));
             }
-			else if (ellapsedTime >= TotalDuration && camerasStatic.Count > 0)
+			else if (ellapsedTime >= TotalDuration && !positionChangedNotified && cameraShaking != null && camerasStatic.Count > 0)
             {
                 StartCoroutine(cameraShaking.MoveStatic(source, initialCameraPosition, new Vector3(0, 0, 0), false, orientation, false));
             }

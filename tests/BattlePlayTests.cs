@@ -122,6 +122,13 @@ public class BattlePlayTests
             Assert.Contains(Ui + "ActionBar/Spell[0]/Cooldown: image recharge", screen);
             Assert.Contains(Ui + "ActionBar/Spell[1]/Cooldown: image recharge", screen);
             Assert.Contains("Managers/SpellSounds: sons joués frappe,cri", screen);
+
+            // Once its animation is over, the camera is the player's again.
+            alice.WaitFor(Camera + "/Rig/Camera: zoom 5");
+            alice.Do("wait 0.5");
+            alice.Do("wheel 1");
+            alice.Do("wait 0.5");
+            Assert.Contains(Camera + "/Rig/Camera: zoom 4", alice.Show());
         }
     }
 

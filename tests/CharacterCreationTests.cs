@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -11,11 +12,15 @@ public class CharacterCreationTests
     public void AFemaleThenABeardedMaleHeroAreSentWithTheirNationClassPartsAndColours()
     {
         using (TestServer server = new TestServer())
-        using (Player player = new Player(server, scene: 2))
+        using (Player player = new Player(server, scene: 2, workingDirectory: Path.GetTempPath()))
         {
-            // The catalogue goes out from its button; the scene reads it back when it loads again.
+            // The catalogue goes out from its button, each part once; the scene reads it back when
+            // it loads again, with an entry the server holds for both sexes.
             player.Click("Canvas/Publish");
             Until(player, () => AssetNames(server) == 28);
+            player.Do("wait 1");
+            lock (server.Server.Http.Requests) Assert.Equal(server.Server.Http.Appearances.Count, server.Server.Http.Requests.Count(r => r == "POST /assets/appearances"));
+            lock (server.Server.Http.Appearances) server.Server.Http.Appearances.Add(new JObject { ["id"] = 99, ["type"] = 8, ["assetmale"] = "assets/modular/cc_cape.prefab", ["assetfemale"] = "assets/modular/cc_cape.prefab" });
             player.Do("scene 2");
             player.WaitFor("Character/Female/CC_Female_Guerrier_Helmet: maillage");
 

@@ -58,7 +58,7 @@ public sealed class Player : IDisposable
     private readonly bool ownsProfile;
     private readonly List<string> errors = new List<string>();
 
-    public Player(TestServer server, string profile = null, int scene = 0)
+    public Player(TestServer server, string profile = null, int scene = 0, string workingDirectory = null)
     {
         ownsProfile = profile == null;
         Profile = profile ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
@@ -69,7 +69,7 @@ public sealed class Player : IDisposable
             RedirectStandardOutput = true,
             RedirectStandardError = true,
             UseShellExecute = false,
-            WorkingDirectory = AppContext.BaseDirectory,
+            WorkingDirectory = workingDirectory ?? AppContext.BaseDirectory,
         };
         foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--api", "http://127.0.0.1:" + s.HttpPort, "--chat-port", s.ChatPort.ToString(),
             "--matchmaking-port", s.MatchmakingPort.ToString(), "--profile", Profile, "--scene", scene.ToString() }) info.ArgumentList.Add(a);

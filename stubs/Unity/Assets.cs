@@ -62,6 +62,13 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() { return assetNames.ToArray(); }
 
+        public bool Contains(string name) { return entries.ContainsKey(name); }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) loaded.Clear();
+        }
+
         public T LoadAsset<T>(string name) where T : Object { return (T)Load(name, typeof(T)); }
 
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object

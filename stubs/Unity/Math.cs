@@ -248,6 +248,15 @@ namespace UnityEngine
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+        /// <summary>Lerp between two angles in degrees, the short way round.</summary>
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = (b - a) % 360f;
+            if (delta < 0) delta += 360f;
+            if (delta > 180f) delta -= 360f;
+            return a + delta * Clamp01(t);
+        }
     }
 
     [Serializable]

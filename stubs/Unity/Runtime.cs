@@ -72,6 +72,9 @@ namespace UnityEngine
             set { persistentPath = value; }
         }
 
+        /// <summary>The game's data folder: the Assets folder beside the program.</summary>
+        public static string dataPath { get; } = Path.Combine(AppContext.BaseDirectory, "Assets");
+
         public static bool isPlaying { get { return true; } }
 
         public static int targetFrameRate { get; set; } = -1;
