@@ -182,8 +182,8 @@ public class FriendListItemInfo : MonoBehaviour
         if (model.friendStatus == FriendModel.FriendshipStatus.accepted)
         {
             PopupDisplay.getInstance().display("Etes-vous sur de vouloir supprimer votre amitié avec " + model.friendPseudo + " ...", "Confirmer", "Annuler", () => {
-                // The pseudo is concatenated into the query string as is, so it must hold no
-                // characters that break the URL.
+                // The pseudo is escaped into the query string, so any character it holds stays
+                // part of it.
                 StartCoroutine(
                     API.DeleteHttp(
                         Configuration.ArenaAPIServerURL + "/friends?token=" + SessionInfoModel.getInstance().getToken() + "&username=" + SessionInfoModel.getInstance().getUsername() + "&pseudofriend=" + UnityWebRequest.EscapeURL(model.friendPseudo),
